@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public abstract class BingoReward
+{
+	public abstract void Claim();
+}

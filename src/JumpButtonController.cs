@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Manages the jump button the player uses to jump.
+/// </summary>
+public class JumpButtonController : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+{
+    /* CLASS MEMBERS */
+    private PlayerController player;        // the player
+
+
+
+
+
+    /* PUBLIC METHODS */
+    public void OnPointerDown(PointerEventData eventData)
+    {
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+    }
+
+
+
+
+    /* PRIVATE METHODS */
+    // Use this for initialization
+    void Start()
+    {
+        // The player is read in Start, after GameManager sets it in its own Awake.
+        player = GameManager.Instance.player;
+    }
+}
