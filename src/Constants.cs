@@ -23,4 +23,6 @@ public static class Constants
    /// A negative one-second span.
    /// </summary>
    public static readonly TimeSpan MINUS_ONE_SECOND = new TimeSpan(0, 0, -1);
+
+   public const int SECONDS_IN_A_DAY = 86400;
 }

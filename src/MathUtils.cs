@@ -2,6 +2,8 @@ using UnityEngine;
 
 public static class MathUtils {
 
+    public const float DEG_TO_RAD = Mathf.PI / 180f;
+
     public static Vector3 RotateVectorIn2D(Vector3 vector, float angle)
     {
         return new Vector3(

@@ -1,0 +1,9 @@
+/// <summary>
+/// The languages the UI is shown in.
+/// </summary>
+public enum Language
+{
+    English,
+    ChineseSimplified,
+    ChineseTraditional,
+}
