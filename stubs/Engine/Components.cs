@@ -95,7 +95,8 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material material;
+        /// <summary>A renderer starts with the engine's default material, as in Unity.</summary>
+        public Material material = new Material { name = "Default-Material" };
         public Material sharedMaterial { get { return material; } set { material = value; } }
     }
 

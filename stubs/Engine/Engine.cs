@@ -49,6 +49,9 @@ namespace UnityStandIn
         public static int ScreenHeight { get; set; } = 1728;
         public static TextWriter Out { get; set; } = Console.Out;
 
+        /// <summary>The loaded scene's root objects, those kept across loads included, in creation order.</summary>
+        public static GameObject[] SceneRoots { get { return roots.ToArray(); } }
+
         private static string dataPath;
         /// <summary>Application.persistentDataPath: save/ in the working folder unless the host sets it.</summary>
         public static string DataPath
@@ -517,7 +520,8 @@ namespace UnityStandIn
             Out.WriteLine("[exception] " + line);
         }
 
-        internal static void Guard(Action action)
+        /// <summary>Runs an action as the engine runs a message: an exception is printed and kept, not thrown.</summary>
+        public static void Guard(Action action)
         {
             try { action(); }
             catch (Exception e) { Report(e); }

@@ -1,0 +1,306 @@
+// The game scene's UI: the screens under the canvas with the parts their code reaches by field,
+// name or child, the static labels LocalizationManager localizes, and the animators' clip events.
+// The screens start inactive and wake when first shown (the credits localize in Awake, after the
+// dictionary has loaded); the bingo screen starts active, as it carries the card's system.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneKit;
+using BunnyId = BunniesManager.BunnyId;
+using Category = ShopBunnyController.Category;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        private static void BuildUi(Bunny[] bunnies)
+        {
+            var manager = Obj("UIManager", null, typeof(UIManager)).GetComponent<UIManager>();
+            Transform canvas = Ui("Canvas", null).transform;
+
+            manager.mainMenuUI = BuildMainMenu(canvas);
+            manager.inGameUI = BuildInGame(canvas);
+            manager.bunniesUI = BuildBunniesUi(canvas, bunnies);
+            manager.carrotShopUI = Screen<CarrotShopUIController>(canvas, "CarrotShopUI", LocalizableElementId.CarrotStore, LocalizableElementId.WatchAd);
+            manager.googlePlayGamesUI = Screen<GooglePlayGamesUIController>(canvas, "GooglePlayGamesUI", LocalizableElementId.SigningIn, LocalizableElementId.SignOut);
+            manager.settingsUI = Screen<SettingsUIController>(canvas, "SettingsUI", LocalizableElementId.RestorePurchases, LocalizableElementId.ResetProgress, LocalizableElementId.Credits);
+            manager.tutorialUI = BuildTutorial(canvas);
+
+            GameOverUIController gameOver = Screen<GameOverUIController>(canvas, "GameOverUI", LocalizableElementId.GameOver, LocalizableElementId.HighScore);
+            Label(gameOver.transform, "GameOverImage", LocalizableElementId.GameOverSprite, LocalizableElementType.Image);
+            Part<Text>(gameOver, "scoreText", "Score");
+            Part<Text>(gameOver, "carrotsText", "Carrots");
+            Part<Text>(gameOver, "highscoreText", "Highscore");
+
+            BuildBingo(canvas, bunnies);
+            Screen<HowToPlayUIController>(canvas, "HowToPlayUI", LocalizableElementId.HowToPlay, LocalizableElementId.Next, LocalizableElementId.OK);
+            PeakRewardUIController peak = Screen<PeakRewardUIController>(canvas, "PeakRewardUI", LocalizableElementId.CongratsYouGot);
+            // The share button arms once the show clip ends; all of it plays in unscaled time,
+            // while the reward close-up slows the game down.
+            Clips(peak.GetComponent<Animator>(), "Show", "ShowShareButton", "HideSharePopup", "OnSharePopupHidden");
+            Part<Text>(peak, "bunnyNameText", "BunnyName");
+            Screen<CreditsUIController>(canvas, "CreditsUI", LocalizableElementId.Credits, LocalizableElementId.Programming, LocalizableElementId.Art, LocalizableElementId.Audio, LocalizableElementId.ThanksTo);
+
+            Ui("MountainSignText", canvas, typeof(Text), typeof(MountainSignUIController));
+            // The jump button stays over every screen; the host's "hold" presses it.
+            Ui("JumpButton", canvas, typeof(Image), typeof(JumpButtonController));
+        }
+
+        /// <summary>A screen under the canvas with its animator: showing ends by enabling input,
+        /// hiding by disabling the screen, and closing a popup by disabling the popups.</summary>
+        private static T Screen<T>(Transform canvas, string name, params LocalizableElementId[] labels) where T : Component
+        {
+            GameObject screen = Ui(name, canvas, typeof(T), typeof(Animator));
+            screen.SetActive(typeof(T) == typeof(BingoUIController));
+            Clips(screen.GetComponent<Animator>(), "Show", "EnableInput", "Hide", "Disable", "HidePopup", "DisablePopups");
+            foreach (LocalizableElementId id in labels)
+                Label(screen.transform, id.ToString(), id);
+            return screen.GetComponent<T>();
+        }
+
+        /// <summary>A static label: a Text (or Image) that LocalizationManager fills from its id.</summary>
+        private static GameObject Label(Transform parent, string name, LocalizableElementId id, LocalizableElementType type = LocalizableElementType.Text, bool specialCase = false)
+        {
+            GameObject go = Ui(name, parent, type == LocalizableElementType.Text ? typeof(Text) : typeof(Image), typeof(LocalizableUIElement));
+            var element = go.GetComponent<LocalizableUIElement>();
+            Set(element, "localizableElementId", id);
+            Set(element, "localizableElementType", type);
+            Set(element, "isSpecialCase", specialCase);
+            return go;
+        }
+
+        private static RectTransform[] Popups(Component screen, Transform container, params string[] fieldThenName)
+        {
+            var popups = new List<RectTransform>();
+            for (int i = 0; i + 1 < fieldThenName.Length; i += 2)
+            {
+                UnityEngine.Object part = Part<UnityEngine.Object>(screen, fieldThenName[i], fieldThenName[i + 1], container);
+                GameObject go = part as GameObject ?? ((Component)part).gameObject;
+                popups.Add((RectTransform)go.transform);
+            }
+            return popups.ToArray();
+        }
+
+        private static MainMenuUIController BuildMainMenu(Transform canvas)
+        {
+            var menu = Screen<MainMenuUIController>(canvas, "MainMenuUI", LocalizableElementId.Trajectory, LocalizableElementId.HeadStart, LocalizableElementId.Gachapon);
+            Clips(menu.GetComponent<Animator>(), "ShowSlide", "EnableInput", "HideSlide", "Disable");
+            Label(menu.transform, "TitleScreenLogo", LocalizableElementId.TitleScreenLogo, LocalizableElementType.Image, true);
+            Part<Text>(menu, "carrotsText", "Carrots");
+            // ShowPopup picks its special cases by these names.
+            Transform container = Part<RectTransform>(menu, "mainMenuPopups", "MainMenuPopups");
+            menu.popups = Popups(menu, container,
+                "trajectoryPopup", "TrajectoryPopup", "headstartPopup", "HeadstartPopup", "easterPopup", "EasterPopup",
+                "giftPopup", "GiftPopup", "exitGamePopup", "QuitGamePopup", "getCarrotsPopup", "GetCarrotsPopup",
+                "powerupAlreadyActivatedPopup", "PowerupAlreadyActivatedPopup");
+            Label(menu.exitGamePopup.transform, "QuitTheGame", LocalizableElementId.QuitTheGame);
+
+            // The gift box button and its timer sit on the main menu; GiftManager drives them.
+            GiftManager gift = GameObject.Find("GiftManager").GetComponent<GiftManager>();
+            Part<Button>(gift, "giftButton", "GiftButton", menu.transform);
+            Part<Animator>(gift, "readyIcon", "GiftReadyIcon", gift.giftButton.transform);
+            Part<GameObject>(gift, "disabledIcon", "GiftDisabledIcon", gift.giftButton.transform);
+            Part<GameObject>(gift, "timer", "GiftTimer", gift.giftButton.transform);
+            Part<Text>(gift, "timerText", "GiftTimerText", gift.timer.transform);
+            return menu;
+        }
+
+        private static InGameUIController BuildInGame(Transform canvas)
+        {
+            var inGame = Screen<InGameUIController>(canvas, "InGameUI", LocalizableElementId.Continue, LocalizableElementId.WatchAd);
+            Part<Text>(inGame, "scoreText", "Score");
+            Part<Text>(inGame, "multiplierText", "Multiplier");
+            Part<Text>(inGame, "carrotsText", "Carrots");
+            Clips(Part<Animator>(inGame, "pauseMenu", "PauseMenu"));
+            Transform container = Part<RectTransform>(inGame, "inGamePopups", "InGamePopups");
+            inGame.inGamePopupsContainer = (RectTransform)container;
+            // ShowPopup's indexes: 0 continue, 1 get carrots, 2 first death, 3 carrot shop.
+            inGame.popups = Popups(inGame, container,
+                "continuePopup", "ContinuePopup", "getCarrotsPopup", "GetCarrotsPopup",
+                "firstDeathPopup", "FirstDeathPopup", "carrotShopPopup", "CarrotShopPopup");
+            Transform continuePopup = inGame.continuePopup;
+            inGame.continueTimers = Array(Ui("ContinueTimer", continuePopup, typeof(Text)).GetComponent<Text>());
+            inGame.continuePriceTexts = Array(Ui("ContinuePrice", continuePopup, typeof(Text)).GetComponent<Text>());
+            inGame.videoAdButtons = Array(Ui("WatchAdButton", continuePopup, typeof(Button)));
+            inGame.videoAdDisabledButtons = Array(Ui("WatchAdButtonDisabled", continuePopup, typeof(Button)));
+            return inGame;
+        }
+
+        private static TutorialUIController BuildTutorial(Transform canvas)
+        {
+            var tutorial = Screen<TutorialUIController>(canvas, "TutorialUI", LocalizableElementId.DontHitTheSlopes, LocalizableElementId.PreviewYourJump, LocalizableElementId.GotIt);
+            // The hold-and-release hint: child 0 the art, child 1 the Chinese title text.
+            GameObject hint = Label(tutorial.transform, "HoldAndRelease", LocalizableElementId.HoldAndRelease, LocalizableElementType.Text, true);
+            Ui("HintArt", hint.transform, typeof(Image));
+            Ui("ChineseTitle", hint.transform, typeof(Text));
+            return tutorial;
+        }
+
+        #region Bunny shop
+        /// <summary>Carrot prices rise with the bingo card's easy, medium and hard shop lists.</summary>
+        private static readonly (BunnyId Id, int Price)[] ShopTiles =
+        {
+            (BunnyId.SPOOKYBUNNY, 250), (BunnyId.POOBUNNY, 250),
+            (BunnyId.SHINYBUNNY, 500), (BunnyId.RETROBUNNY, 500), (BunnyId.GHOSTBUNNY, 500),
+            (BunnyId.SENIORBUNNY, 500), (BunnyId.UNICORNBUNNY, 500), (BunnyId.PIRATEBUNNY, 500),
+            (BunnyId.FROSTYBUNNY, 1000), (BunnyId.CAVEBUNNY, 1000), (BunnyId.PRINCESSBUNNY, 1000),
+            (BunnyId.BOSSBUNNY, 1000), (BunnyId.GLADIATORBUNNY, 1000), (BunnyId.ASTROBUNNY, 1000),
+            (BunnyId.SIRBUNNY, 1000),
+        };
+
+        /// <summary>The premium bunnies by the IAP product each is fulfilled by (premiumbunnyN).</summary>
+        private static readonly (BunnyId Id, Category Category)[] PremiumTiles =
+        {
+            (BunnyId.GROOVYBUNNY, Category.PREMIUM1), (BunnyId.CHINESEPRINCESSBUNNY, Category.PREMIUM3),
+            (BunnyId.EMPERORBUNNY, Category.PREMIUM4), (BunnyId.MONEYGODBUNNY, Category.PREMIUM5),
+            (BunnyId.MONKEYKINGBUNNY, Category.PREMIUM6), (BunnyId.FATSHIBA, Category.PREMIUM7),
+            (BunnyId.FATCATGIRL, Category.PREMIUM8), (BunnyId.FATCATBOY, Category.PREMIUM9),
+            (BunnyId.VIKINGBUNNY, Category.PREMIUM13), (BunnyId.RUSKIBUNNY, Category.PREMIUM14),
+            (BunnyId.VAMPIREBUNNY, Category.PREMIUM15), (BunnyId.SUPERBUNNY, Category.PREMIUM16),
+            (BunnyId.POLICEBUNNY, Category.PREMIUM17), (BunnyId.CACTUSBUNNY, Category.PREMIUM18),
+            (BunnyId.EASTERBUNNY, Category.PREMIUM19),
+        };
+
+        private static BunniesUIController BuildBunniesUi(Transform canvas, Bunny[] bunnies)
+        {
+            var shop = Screen<BunniesUIController>(canvas, "BunniesUI", LocalizableElementId.ShopBunnies, LocalizableElementId.PremiumBunnies, LocalizableElementId.MountainBunnies, LocalizableElementId.BingoBunnies);
+            Part<Text>(shop, "carrotsText", "Carrots");
+
+            // Four panels and their tabs: 0 shop, 1 gachapon, 2 premium, 3 mountain and bingo (it
+            // scrolls, for the bunnies bingo unlocks).
+            var panels = new List<RectTransform>();
+            var enabledTabs = new List<RectTransform>();
+            var disabledTabs = new List<Button>();
+            for (int i = 0; i < 4; i++)
+            {
+                panels.Add((RectTransform)Ui("Panel" + i, shop.transform, i == 3 ? typeof(ScrollRect) : typeof(Image)).transform);
+                enabledTabs.Add((RectTransform)Ui("Tab" + i, shop.transform, typeof(Image)).transform);
+                disabledTabs.Add(Ui("TabButton" + i, shop.transform, typeof(Button)).GetComponent<Button>());
+            }
+            shop.panels = panels.ToArray();
+            shop.tabs_Enabled = enabledTabs.ToArray();
+            shop.tabs_Disabled = disabledTabs.ToArray();
+
+            var tiles = new List<ShopBunnyController>();
+            tiles.Add(Tile(panels[0], bunnies, BunnyId.FATBUNNY, Category.FREE));
+            foreach (var (id, price) in ShopTiles)
+                tiles.Add(Tile(panels[0], bunnies, id, Category.SHOP, price));
+            foreach (var (id, category) in PremiumTiles)
+                tiles.Add(Tile(panels[2], bunnies, id, category));
+            for (int i = 0; i < MountainBunnies.Length; i++)
+            {
+                ShopBunnyController tile = Tile(panels[3], bunnies, MountainBunnies[i], Category.MOUNTAIN);
+                tile.mountainUnlockedAt = MountainIndices[i];
+                // The last mountain bunny is a secret until it is won.
+                tile.secret = i == MountainBunnies.Length - 1;
+                tiles.Add(tile);
+            }
+            foreach (BunnyId id in BingoBunnies)
+                tiles.Add(Tile(panels[3], bunnies, id, Category.BINGO));
+            shop.shopBunnies = tiles.ToArray();
+
+            Transform container = Part<RectTransform>(shop, "shopPopupsContainer", "ShopPopups");
+            var popupFields = new List<string> { "shopBunnyPopup", "ShopBunnyPopup", "getCarrotsPopup", "GetCarrotsPopup",
+                "mountainBunnyPopup", "MountainBunnyPopup", "bingoBunnyPopup", "BingoBunnyPopup",
+                "noInternetPopup", "NoInternetPopup", "sharePopup", "SharePopup" };
+            foreach (var (id, category) in PremiumTiles)
+            {
+                string n = category.ToString().Substring("PREMIUM".Length);
+                popupFields.Add("premiumBunny" + n + "Popup");
+                popupFields.Add("PremiumBunny" + n + "Popup");
+            }
+            shop.popups = Popups(shop, container, popupFields.ToArray());
+            Part<Text>(shop, "shopBunnyPopupText", "BuyText", shop.shopBunnyPopup);
+            Part<Text>(shop, "shopBunnyPopupPrice", "Price", shop.shopBunnyPopup);
+            Part<Text>(shop, "unlockAtMountainText", "UnlockAtMountainText", shop.mountainBunnyPopup);
+
+            var reveal = Part<NewShopBunnyAnimationController>(shop, "newBunnyAnimation", "NewBunnyAnimation");
+            reveal.animator = Clips(reveal.GetComponent<Animator>(), "Outro", "Disable");
+            BuildGachapon(shop, panels[1]);
+            return shop;
+        }
+
+        private static ShopBunnyController Tile(Transform panel, Bunny[] bunnies, BunnyId id, Category category, int price = 0)
+        {
+            var tile = Ui("Tile_" + id, panel, typeof(ShopBunnyController), typeof(Button)).GetComponent<ShopBunnyController>();
+            tile.bunnyId = id;
+            tile.category = category;
+            tile.carrotPrice = price;
+            tile.bunnySprite = Ui("BunnySprite", tile.transform, typeof(Image)).GetComponent<Image>();
+            tile.bunnySprite.sprite = bunnies[(int)id].sprite;
+            return tile;
+        }
+
+        /// <summary>The capsule machine: the dispenser's clip blocks input and drops the ball; the
+        /// ball's clip moves it above the machine, hides the machine and completes the draw.</summary>
+        private static void BuildGachapon(BunniesUIController shop, Transform panel)
+        {
+            var gachapon = Part<GachaponController>(shop, "gachapon", "Gachapon", panel);
+            gachapon.containerUI = shop.gameObject;
+            var dispenser = Ui("Dispenser", gachapon.transform, typeof(GachaDispenserController), typeof(Animator)).GetComponent<GachaDispenserController>();
+            dispenser.gachapon = gachapon;
+            dispenser.animator = dispenser.GetComponent<Animator>();
+            dispenser.animator.AddClipEvent("Animate", "BlockInput", 0.1f);
+            dispenser.animator.AddClipEvent("Animate", "DropBall", 1f);
+            dispenser.animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            var ball = Ui("Ball", dispenser.transform, typeof(GachaBallController), typeof(Animator)).GetComponent<GachaBallController>();
+            ball.gachapon = gachapon;
+            ball.animator = ball.GetComponent<Animator>();
+            ball.animator.AddClipEvent("Animate", "SwitchSortingOrder", 0.5f);
+            ball.animator.AddClipEvent("Animate", "HideGachapon", 1f);
+            ball.animator.AddClipEvent("Animate", "OnAnimationComplete", 1.5f);
+            ball.animator.updateMode = AnimatorUpdateMode.UnscaledTime;
+            ball.bunny = Ui("BunnyImage", ball.transform, typeof(Image)).GetComponent<Image>();
+            ball.rims = Array(Ui("Rim", ball.transform, typeof(Image)));
+            ball.bottoms = Array(Ui("Bottom", ball.transform, typeof(Image)));
+            gachapon.dispenser = dispenser;
+            gachapon.ball = ball;
+        }
+        #endregion
+
+        #region Bingo
+        /// <summary>The bingo screen, with the system that keeps the card on the same object, so the
+        /// screen's clips reach both: a stamp lands on its tile; the reward clip hides the old card,
+        /// shows the reward, then swaps in the new card.</summary>
+        private static void BuildBingo(Transform canvas, Bunny[] bunnies)
+        {
+            var bingo = Screen<BingoUIController>(canvas, "BingoUI", LocalizableElementId.Bingo);
+            bingo.gameObject.AddComponent<BingoSystemController>();
+            Set(bingo.GetComponent<BingoSystemController>(), "bingoBunnies", System.Array.ConvertAll(BingoBunnies, id => bunnies[(int)id]));
+            Animator animator = bingo.GetComponent<Animator>();
+            Clips(animator, "Stamp", "OnStampCameIntoContactWithTile", "HidePopup", "DisablePopUp");
+            animator.AddClipEvent("PlayRewardAnimation", "OnOldBingoCardHidden", ClipLength);
+            animator.AddClipEvent("PlayRewardAnimation", "OnRewardShown", 2 * ClipLength);
+            animator.AddClipEvent("PlayRewardAnimation", "OnOldRewardHidden", 6 * ClipLength);
+            animator.AddClipEvent("PlayRewardAnimation", "OnNewBingoCardShown", 7 * ClipLength);
+
+            GameObject tilesPanel = Part<GameObject>(bingo, "tilesPanel", "TilesPanel");
+            var tiles = new List<GameObject>();
+            for (int i = 0; i < 9; i++)
+            {
+                GameObject tile = Ui("Tile" + i, tilesPanel.transform, typeof(Image));
+                Ui("Content", tile.transform);
+                Ui("StampRing", tile.transform, typeof(Image));
+                Ui("StampRingAnimation", tile.transform, typeof(Image), typeof(Animator));
+                tiles.Add(tile);
+            }
+            bingo.tiles = tiles.ToArray();
+            bingo.anyLowerTile = (RectTransform)tiles[6].transform;
+            Part<Text>(bingo, "countdownText", "Countdown");
+            Part<Text>(bingo, "popUpText", "PopUpText", Part<GameObject>(bingo, "popUpParent", "PopUp").transform);
+
+            // The tile prefabs SetCard instantiates: a text and an image their setter fills.
+            foreach (string field in new[] { "BingoBuySkinTile", "BingoCarrotsTile", "BingoHopsTile", "BingoHopsAndSkinTile", "BingoMountainTile",
+                "BingoMountainAndSkinTile", "BingoSkinAndCarrotsTile", "BingoSkinAndPointsTile", "BingoPointsTile", "BingoSuperHopsAndSkinTile" })
+            {
+                GameObject prefab = Prefab(field, typeof(RectTransform), typeof(BingoUITileSetter));
+                var setter = prefab.GetComponent<BingoUITileSetter>();
+                Set(setter, "text", Ui("Text", prefab.transform, typeof(Text)).GetComponent<Text>());
+                Set(setter, "image", Ui("Image", prefab.transform, typeof(Image)).GetComponent<Image>());
+                Set(bingo, field, prefab);
+            }
+        }
+        #endregion
+    }
+}
