@@ -53,8 +53,9 @@ namespace Host
             world.camera = camera.GetComponent<Camera>();
             Obj("PoolManager", null, typeof(PoolManager));
             Obj("TerrainIllustrator", null, typeof(TerrainIllustrator));
-            Obj("BackgroundMountainsManager", null, typeof(BackgroundMountainsManager));
-            Obj("WaterfallSFXController", null, typeof(WaterfallSFXController), typeof(AudioSource));
+            BuildBackgroundMountains();
+            var waterfallSound = Obj("WaterfallSFXController", null, typeof(WaterfallSFXController), typeof(AudioSource)).GetComponent<WaterfallSFXController>();
+            waterfallSound.audioSource = waterfallSound.GetComponent<AudioSource>();
             Obj("NativeShareManager", null, typeof(NativeShareManager));
             BuildThemeManager();
             BuildScenery(camera);
@@ -306,6 +307,22 @@ namespace Host
             theme.leftStartingProp = Obj("LeftStartingProp", theme.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             Obj("Decal", theme.leftStartingProp.transform, typeof(SpriteRenderer));
             Obj("Highlight", theme.leftStartingProp.transform, typeof(SpriteRenderer));
+        }
+
+        /// <summary>Two far and two near mountain layers behind the terrain.</summary>
+        private static void BuildBackgroundMountains()
+        {
+            var mountains = Obj("BackgroundMountainsManager", null, typeof(BackgroundMountainsManager)).GetComponent<BackgroundMountainsManager>();
+            mountains.farMountainLayers = Array(Layer("FarMountains1", mountains.transform, 30f), Layer("FarMountains2", mountains.transform, 29f));
+            mountains.nearMountainLayers = Array(Layer("NearMountains1", mountains.transform, 20f), Layer("NearMountains2", mountains.transform, 19f));
+        }
+
+        private static SpriteRenderer Layer(string name, Transform parent, float z)
+        {
+            var renderer = Obj(name, parent, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            renderer.transform.localPosition = new Vector3(0f, 0f, z);
+            renderer.sprite = BlankSprite(name, 2000, 800);
+            return renderer;
         }
 
         /// <summary>A parallax strip of two sprites and a cloud emitter with two clouds.</summary>

@@ -1,11 +1,17 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// The background mountain layers, recoloured with each theme.
+/// The background mountain layers, recoloured with each theme: the far layers with the theme's far
+/// mountain colours, the near layers with its near mountain colours.
 /// </summary>
 public class BackgroundMountainsManager : MonoBehaviour
 {
+    #region Public variables
+    [Header("References")]
+    public SpriteRenderer[] farMountainLayers;
+    public SpriteRenderer[] nearMountainLayers;
+    #endregion
+
     #region Singleton
     private static BackgroundMountainsManager _instance;
     public static BackgroundMountainsManager Instance
@@ -41,9 +47,20 @@ public class BackgroundMountainsManager : MonoBehaviour
     #endregion
 
     #region Public functions
+    /// <summary>
+    /// Layers alternate between the primary and the secondary colour, back to front.
+    /// </summary>
     public void OnThemeChanged(Theme theme)
     {
-        throw new NotImplementedException("saved data");
+        for (int i = 0; i < farMountainLayers.Length; i++)
+        {
+            farMountainLayers[i].color = i % 2 == 0 ? theme.PrimaryFarMountainColor : theme.SecondaryFarMountainColor;
+        }
+
+        for (int i = 0; i < nearMountainLayers.Length; i++)
+        {
+            nearMountainLayers[i].color = i % 2 == 0 ? theme.PrimaryNearMountainColor : theme.SecondaryNearMountainColor;
+        }
     }
     #endregion
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +7,10 @@ public class WaterfallSFXController : MonoBehaviour
 {
     public static WaterfallSFXController instance;
 
+    #region Public variables
+    public AudioSource audioSource;
+    #endregion
+
     #region Unity callbacks
     private void Awake()
     {
@@ -16,9 +19,12 @@ public class WaterfallSFXController : MonoBehaviour
     #endregion
 
     #region Public functions
+    /// <summary>
+    /// The sound moves with the waterfall into its new gap.
+    /// </summary>
     public void OnWaterfallRepositioned(Vector3 newWaterfallPosition)
     {
-        throw new NotImplementedException("saved data");
+        transform.position = newWaterfallPosition;
     }
     #endregion
 }

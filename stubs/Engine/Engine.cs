@@ -120,6 +120,7 @@ namespace UnityStandIn
             UnityEngine.Advertisements.Advertisement.ResetStandIn();
             UnityEngine.Purchasing.IAPButton.IAPButtonStoreManager.ResetStandIn();
             GooglePlayGames.PlayGamesPlatform.ResetStandIn();
+            UnityEngine.SceneManagement.SceneManager.ResetStandIn();
         }
         #endregion
 
@@ -239,6 +240,7 @@ namespace UnityStandIn
             foreach (GameObject root in roots.ToArray())
                 if (!root.destroyed && root.activeSelf)
                     Activate(root);
+            Guard(UnityEngine.SceneManagement.SceneManager.RaiseSceneLoaded);
         }
         #endregion
 
