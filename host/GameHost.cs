@@ -123,10 +123,15 @@ namespace Host
         /// <summary>A button's OnClick as the scene wires it: a public method of the active component of that type.</summary>
         private static void Click(string target, string arg)
         {
+            // Object:Type.Method picks one of several buttons of a type, such as a shop tile.
+            int colon = target.IndexOf(':');
+            string objectName = colon < 0 ? null : target.Substring(0, colon);
             int dot = target.LastIndexOf('.');
-            string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+            string typeName = target.Substring(colon + 1, dot - colon - 1), methodName = target.Substring(dot + 1);
             Type type = typeof(GameManager).Assembly.GetType(typeName) ?? throw new ArgumentException("no type " + typeName);
-            Component component = Find(type, true) ?? throw new InvalidOperationException("no active " + typeName + " on screen");
+            Component component = objectName == null ? Find(type, true) : FindObject(objectName)?.GetComponent(type);
+            if (component == null || !component.gameObject.activeInHierarchy)
+                throw new InvalidOperationException("no active " + target.Substring(0, dot) + " on screen");
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .Where(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= (arg == null ? 0 : 1) && m.GetParameters().Length >= (arg == null ? 0 : 1))
                 .FirstOrDefault() ?? throw new ArgumentException("no method " + target + (arg == null ? "()" : "(" + arg + ")"));

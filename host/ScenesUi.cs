@@ -25,22 +25,26 @@ namespace Host
             manager.carrotShopUI = Screen<CarrotShopUIController>(canvas, "CarrotShopUI", LocalizableElementId.CarrotStore, LocalizableElementId.WatchAd);
             manager.googlePlayGamesUI = Screen<GooglePlayGamesUIController>(canvas, "GooglePlayGamesUI", LocalizableElementId.SigningIn, LocalizableElementId.SignOut);
             manager.settingsUI = Screen<SettingsUIController>(canvas, "SettingsUI", LocalizableElementId.RestorePurchases, LocalizableElementId.ResetProgress, LocalizableElementId.Credits);
+            Label(Part<GameObject>(manager.settingsUI, "restorePurchasesPopup", "RestorePurchasesPopup").transform, "RestoreSuccessful", LocalizableElementId.RestoreSuccessful);
+            GameObject areYouSure = Part<GameObject>(manager.settingsUI, "resetProgressPopup", "ResetProgressPopup");
+            Label(areYouSure.transform, "AreYouSure", LocalizableElementId.AreYouSure);
+            Label(areYouSure.transform, "DeleteEverything", LocalizableElementId.DeleteEverything);
             manager.tutorialUI = BuildTutorial(canvas);
 
-            GameOverUIController gameOver = Screen<GameOverUIController>(canvas, "GameOverUI", LocalizableElementId.GameOver, LocalizableElementId.HighScore);
+            GameOverUIController gameOver = manager.gameOverUI = Screen<GameOverUIController>(canvas, "GameOverUI", LocalizableElementId.GameOver, LocalizableElementId.HighScore);
             Label(gameOver.transform, "GameOverImage", LocalizableElementId.GameOverSprite, LocalizableElementType.Image);
             Part<Text>(gameOver, "scoreText", "Score");
             Part<Text>(gameOver, "carrotsText", "Carrots");
             Part<Text>(gameOver, "highscoreText", "Highscore");
 
-            BuildBingo(canvas, bunnies);
-            Screen<HowToPlayUIController>(canvas, "HowToPlayUI", LocalizableElementId.HowToPlay, LocalizableElementId.Next, LocalizableElementId.OK);
-            PeakRewardUIController peak = Screen<PeakRewardUIController>(canvas, "PeakRewardUI", LocalizableElementId.CongratsYouGot);
+            manager.bingoUI = BuildBingo(canvas, bunnies);
+            manager.howToPlayUI = Screen<HowToPlayUIController>(canvas, "HowToPlayUI", LocalizableElementId.HowToPlay, LocalizableElementId.Next, LocalizableElementId.OK);
+            PeakRewardUIController peak = manager.peakRewardUI = Screen<PeakRewardUIController>(canvas, "PeakRewardUI", LocalizableElementId.CongratsYouGot);
             // The share button arms once the show clip ends; all of it plays in unscaled time,
             // while the reward close-up slows the game down.
             Clips(peak.GetComponent<Animator>(), "Show", "ShowShareButton", "HideSharePopup", "OnSharePopupHidden");
             Part<Text>(peak, "bunnyNameText", "BunnyName");
-            Screen<CreditsUIController>(canvas, "CreditsUI", LocalizableElementId.Credits, LocalizableElementId.Programming, LocalizableElementId.Art, LocalizableElementId.Audio, LocalizableElementId.ThanksTo);
+            manager.creditsUI = Screen<CreditsUIController>(canvas, "CreditsUI", LocalizableElementId.Credits, LocalizableElementId.Programming, LocalizableElementId.Art, LocalizableElementId.Audio, LocalizableElementId.ThanksTo);
 
             Ui("MountainSignText", canvas, typeof(Text), typeof(MountainSignUIController));
             // The jump button stays over every screen; the host's "hold" presses it.
@@ -54,6 +58,9 @@ namespace Host
             GameObject screen = Ui(name, canvas, typeof(T), typeof(Animator));
             screen.SetActive(typeof(T) == typeof(BingoUIController));
             Clips(screen.GetComponent<Animator>(), "Show", "EnableInput", "Hide", "Disable", "HidePopup", "DisablePopups");
+            // Most screens reach their animator through a field, the others with GetComponent.
+            if (typeof(T).GetField("animator") != null)
+                Set(screen.GetComponent<T>(), "animator", screen.GetComponent<Animator>());
             foreach (LocalizableElementId id in labels)
                 Label(screen.transform, id.ToString(), id);
             return screen.GetComponent<T>();
@@ -263,7 +270,7 @@ namespace Host
         /// <summary>The bingo screen, with the system that keeps the card on the same object, so the
         /// screen's clips reach both: a stamp lands on its tile; the reward clip hides the old card,
         /// shows the reward, then swaps in the new card.</summary>
-        private static void BuildBingo(Transform canvas, Bunny[] bunnies)
+        private static BingoUIController BuildBingo(Transform canvas, Bunny[] bunnies)
         {
             var bingo = Screen<BingoUIController>(canvas, "BingoUI", LocalizableElementId.Bingo);
             bingo.gameObject.AddComponent<BingoSystemController>();
@@ -300,6 +307,7 @@ namespace Host
                 Set(setter, "image", Ui("Image", prefab.transform, typeof(Image)).GetComponent<Image>());
                 Set(bingo, field, prefab);
             }
+            return bingo;
         }
         #endregion
     }

@@ -1,13 +1,17 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One bunny tile in the shop.
+/// One bunny tile in the shop. Clicking it selects an owned bunny, or opens the popup of its
+/// category (buy, unlock at a mountain, bingo, premium) for one not owned.
 /// </summary>
 public class ShopBunnyController : MonoBehaviour
 {
     #region enum
+    /// <summary>
+    /// In the order of BunniesUIController.ShowPopup's cases; the numbers of the premium members are
+    /// those of their IAP products.
+    /// </summary>
     public enum Category
     {
         FREE,
@@ -40,22 +44,68 @@ public class ShopBunnyController : MonoBehaviour
     public bool secret;
     public int mountainUnlockedAt;
     public Image bunnySprite;
+    public GameObject lockIcon;
+    public GameObject selectedFrame;
+    #endregion
+
+    #region Private variables
+    private bool isSelected;
     #endregion
 
     #region Custom getter
-    public string BunnyName { get { throw new NotImplementedException("screens"); } }
-    public bool IsSelected { get { throw new NotImplementedException("screens"); } set { throw new NotImplementedException("screens"); } }
+    /// <summary>
+    /// The bunny's localized name.
+    /// </summary>
+    public string BunnyName { get { return BunniesManager.Instance.GetBunny(bunnyId).BunnyName; } }
+
+    public bool IsSelected
+    {
+        get { return isSelected; }
+        set
+        {
+            isSelected = value;
+            selectedFrame.SetActive(value);
+        }
+    }
     #endregion
 
     #region Public functions
+    /// <summary>
+    /// An owned bunny shows itself; one not owned shows the lock, and a secret one hides behind the
+    /// shop's hidden sprite until it is won.
+    /// </summary>
     public void ShowState()
     {
-        throw new NotImplementedException("screens");
+        Bunny bunny = BunniesManager.Instance.GetBunny(bunnyId);
+        bool isOwned = bunny.IsOwned;
+
+        bunnySprite.sprite = !isOwned && secret ? UIManager.Instance.bunniesUI.hiddenSprite : bunny.sprite;
+        lockIcon.SetActive(!isOwned);
+        IsSelected = isOwned && BunniesManager.Instance.SelectedBunnyId == bunnyId;
     }
 
     public void SelectBunny()
     {
-        throw new NotImplementedException("screens");
+        BunniesManager.Instance.SelectBunny(bunnyId);
+        UIManager.Instance.bunniesUI.DeselectShopBunnies();
+        IsSelected = true;
+    }
+
+    /// <summary>
+    /// The tile's button.
+    /// </summary>
+    public void OnClick()
+    {
+        UIManager.Instance.bunniesUI.OnBunnyClick(this);
+
+        if (BunniesManager.Instance.GetBunny(bunnyId).IsOwned)
+        {
+            SelectBunny();
+        }
+        else
+        {
+            UIManager.Instance.bunniesUI.ShowPopup(this);
+        }
     }
     #endregion
 }

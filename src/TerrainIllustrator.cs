@@ -124,10 +124,11 @@ public class TerrainIllustrator : MonoBehaviour
 
         for (int i = 0; i < numberOfPoints; i++)
         {
-            float top = terrainPointsY[i] - LAYER_DEPTHS[layer];
-            float bottom = layer == NUMBER_OF_LAYERS - 1 ? CAMERA_BOTTOM_LIMIT : terrainPointsY[i] - LAYER_DEPTHS[layer + 1];
+            // Nothing goes below the bottom limit, where a low outline's deeper layers end early.
+            float top = Mathf.Max(terrainPointsY[i] - LAYER_DEPTHS[layer], CAMERA_BOTTOM_LIMIT);
+            float bottom = layer == NUMBER_OF_LAYERS - 1 ? CAMERA_BOTTOM_LIMIT : Mathf.Max(terrainPointsY[i] - LAYER_DEPTHS[layer + 1], CAMERA_BOTTOM_LIMIT);
             vertices[i * 2] = new Vector3(terrainPointsX[i], top, 0f);
-            vertices[i * 2 + 1] = new Vector3(terrainPointsX[i], Mathf.Min(top, bottom), 0f);
+            vertices[i * 2 + 1] = new Vector3(terrainPointsX[i], bottom, 0f);
             colors[i * 2] = layerColors[layer];
             colors[i * 2 + 1] = layerColors[layer];
         }

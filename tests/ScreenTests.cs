@@ -1,0 +1,145 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+using BunnyId = BunniesManager.BunnyId;
+
+/// <summary>
+/// The screens as UIManager switches them, the back button, the shop's bunny tiles and the
+/// settings screen's reset.
+/// </summary>
+public class ScreenTests
+{
+    [Fact]
+    public void EachShowMakesItsScreenTheOneInUseAndHidesTheLast()
+    {
+        TestGame.Start();
+        UIManager ui = UIManager.Instance;
+        var steps = new (Action Show, MonoBehaviour Screen)[]
+        {
+            (() => ui.ShowMainMenuUI(false), ui.mainMenuUI),
+            (() => ui.ShowBunniesUI(false), ui.bunniesUI),
+            (() => ui.ShowMainMenuUI(true), ui.mainMenuUI),
+            (() => ui.ShowCarrotShopUI(false), ui.carrotShopUI),
+            (() => ui.ShowSettingsUI(false), ui.settingsUI),
+            (() => ui.ShowCreditsUI(false), ui.creditsUI),
+            (() => ui.ShowGooglePlayGamesUI(false), ui.googlePlayGamesUI),
+            (() => ui.ShowBingoUI(true), ui.bingoUI),
+            (() => ui.ShowHowToPlayUI(), ui.howToPlayUI),
+            (() => ui.ShowTutorialUI(), ui.tutorialUI),
+            (() => ui.ShowPeakRewardUI("Fat Bunny", true), ui.peakRewardUI),
+            (() => ui.ShowInGameUI(false), ui.inGameUI),
+        };
+        MonoBehaviour last = null;
+        foreach (var (show, screen) in steps)
+        {
+            show();
+            Engine.RunSeconds(1f);
+            Assert.True(ReferenceEquals(screen, ui.ActiveUI), screen.name + " is not in use");
+            Assert.True(screen.gameObject.activeSelf, screen.name);
+            if (last != null && last != screen)
+                Assert.False(last.gameObject.activeSelf, last.name);
+            last = screen;
+        }
+        Assert.True(ui.bingoUI.WasShownFromMainMenu);
+        Assert.Equal("Fat Bunny", ui.peakRewardUI.bunnyNameText.text);
+    }
+
+    [Fact]
+    public void TheBackButtonGoesToTheScreenInUse()
+    {
+        TestGame.Start();
+        UIManager ui = UIManager.Instance;
+        ui.ShowSettingsUI(false);
+        Engine.RunSeconds(1f);
+
+        Back();
+        Assert.Same(ui.mainMenuUI, ui.ActiveUI);
+        Back();
+        Assert.True(ui.mainMenuUI.exitGamePopup.activeInHierarchy);
+    }
+
+    [Fact]
+    public void ATileShowsItsBunnysStateAndItsClickSelectsOrOffersIt()
+    {
+        TestGame.Start();
+        UIManager.Instance.ShowBunniesUI(false);
+        Engine.RunSeconds(1f);
+        BunniesUIController shop = UIManager.Instance.bunniesUI;
+        ShopBunnyController fat = Tile(BunnyId.FATBUNNY), spooky = Tile(BunnyId.SPOOKYBUNNY), bone = Tile(BunnyId.BONEBUNNY);
+
+        Assert.False(fat.lockIcon.activeSelf);
+        Assert.True(fat.IsSelected);
+        Assert.True(spooky.lockIcon.activeSelf);
+        Assert.Same(BunniesManager.Instance.GetBunny(BunnyId.SPOOKYBUNNY).sprite, spooky.bunnySprite.sprite);
+        Assert.Same(shop.hiddenSprite, bone.bunnySprite.sprite);
+
+        // Not owned and too dear: the get-carrots popup; with the carrots, the buy popup.
+        spooky.OnClick();
+        Assert.True(shop.getCarrotsPopup.gameObject.activeSelf);
+        PlayerDataManager.Instance.Carrots = spooky.carrotPrice;
+        spooky.OnClick();
+        Assert.True(shop.shopBunnyPopup.gameObject.activeSelf);
+        Assert.Equal(BunnyId.FATBUNNY, BunniesManager.Instance.SelectedBunnyId);
+
+        // Owned: the click selects it and deselects the others.
+        PlayerDataManager.Instance.SetBunnyOwnership(BunnyId.SPOOKYBUNNY, true);
+        spooky.OnClick();
+        Assert.Equal(BunnyId.SPOOKYBUNNY, BunniesManager.Instance.SelectedBunnyId);
+        Assert.True(spooky.IsSelected);
+        Assert.False(fat.IsSelected);
+    }
+
+    [Theory]
+    [InlineData("en_US.UTF-8", "Buy Spooky Bunny?")]
+    [InlineData("zh_CN.UTF-8", "购买诡异兔？")]
+    public void TheBuyPopupNamesTheBunnyInTheDevicesLanguage(string locale, string text)
+    {
+        string previous = Environment.GetEnvironmentVariable("LC_ALL");
+        Environment.SetEnvironmentVariable("LC_ALL", locale);
+        try
+        {
+            TestGame.Start();
+            UIManager.Instance.ShowBunniesUI(false);
+            PlayerDataManager.Instance.Carrots = 1000;
+            Tile(BunnyId.SPOOKYBUNNY).OnClick();
+            Assert.Equal(text, UIManager.Instance.bunniesUI.shopBunnyPopupText.text);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("LC_ALL", previous);
+        }
+    }
+
+    [Fact]
+    public void ResettingProgressFromSettingsStartsTheSavedDataAgain()
+    {
+        TestGame.Start();
+        PlayerDataManager.Instance.Carrots = 500;
+        PlayerDataManager.Instance.SetBunnyOwnership(BunnyId.POOBUNNY, true);
+        UIManager.Instance.ShowSettingsUI(false);
+        SettingsUIController settings = UIManager.Instance.settingsUI;
+        settings.ShowResetProgressPopup();
+        Assert.True(settings.resetProgressPopup.activeSelf);
+
+        settings.OnResetProgressConfirm();
+        Engine.RunFrames(2);
+
+        Assert.Equal(0, PlayerDataManager.Instance.Carrots);
+        Assert.False(PlayerDataManager.Instance.GetBunnyOwnership(BunnyId.POOBUNNY));
+        Assert.Equal(3, PlayerDataManager.Instance.InterstitialAdCounter);
+        Assert.NotSame(settings, UIManager.Instance.settingsUI);
+    }
+
+    private static void Back()
+    {
+        Engine.PressKey(KeyCode.Escape);
+        Engine.RunSeconds(1f);
+    }
+
+    private static ShopBunnyController Tile(BunnyId id)
+    {
+        return Host.GameHost.FindObject("Tile_" + id).GetComponent<ShopBunnyController>();
+    }
+}
