@@ -45,8 +45,9 @@ namespace Host
             PlayerController player = BuildPlayer(out Bunny[] bunnies);
             gameManager.camera = camera;
             gameManager.player = player;
-            // The player stands above the first platform of the first landform (x = -32).
-            gameManager.playerStartPosition = new Vector3(-30f, 1f, 0f);
+            // The player stands on the first landform's long first platform (the cliff's spans x -30
+            // to 0, the first mountain's -32 to -2), a short hop from its starting platform.
+            gameManager.playerStartPosition = new Vector3(-6f, 0.471f, 0f);
             camera.bunny = player.gameObject;
 
             WorldManager world = BuildWorld();
@@ -126,8 +127,9 @@ namespace Host
             GameObject go = Obj("CameraController", null, typeof(Camera), typeof(CameraController));
             go.tag = "MainCamera";
             go.transform.position = new Vector3(0f, 0f, -10f);
-            // The size CameraController's own example works from.
-            go.GetComponent<Camera>().orthographicSize = 10f;
+            // 16 gives the minimum width of 20 that Mountain's slope example works from (a run of
+            // 10 − 4 beside a flat of 4).
+            go.GetComponent<Camera>().orthographicSize = 16f;
             var camera = go.GetComponent<CameraController>();
             camera.followSpeed = 5f;
             return camera;
@@ -136,7 +138,7 @@ namespace Host
         private static PlayerController BuildPlayer(out Bunny[] bunnies)
         {
             GameObject go = Obj("PlayerController", null, typeof(PlayerController));
-            go.transform.position = new Vector3(-30f, 1f, 0f);
+            go.transform.position = new Vector3(-6f, 0.471f, 0f);
             // One Bunny per BunnyId, in the enum's order, which BunniesManager.ToggleBunny assumes.
             var roster = new List<Bunny>();
             foreach (BunnyId id in Enum.GetValues(typeof(BunnyId)))
@@ -234,9 +236,9 @@ namespace Host
             world.platformPrefab = platform;
 
             // A carrot's sprite is the first child of its first child; the big carrot stands on
-            // a base named CarrotBase.
-            world.smallCarrotPrefab = Carrot("SmallCarrot", 0.5f);
-            world.bigCarrotPrefab = Carrot("BigCarrot", 1f);
+            // a base named CarrotBase. A small carrot is worth one, the peak's big carrot ten.
+            world.smallCarrotPrefab = Carrot("SmallCarrot", 0.5f, 1);
+            world.bigCarrotPrefab = Carrot("BigCarrot", 1f, 10);
             world.bigCarrotBase = Obj("CarrotBase", world.bigCarrotPrefab.transform, typeof(SpriteRenderer));
 
             GameObject waterfall = Prefab("Waterfall", typeof(SpriteRenderer), typeof(BoxCollider2D));
@@ -274,9 +276,10 @@ namespace Host
             return world;
         }
 
-        private static GameObject Carrot(string name, float radius)
+        private static GameObject Carrot(string name, float radius, int value)
         {
-            GameObject carrot = Prefab(name, typeof(Animator), typeof(CircleCollider2D));
+            GameObject carrot = Prefab(name, typeof(SimpleCarrot));
+            Set(carrot.GetComponent<SimpleCarrot>(), "value", value);
             carrot.GetComponent<CircleCollider2D>().radius = radius;
             carrot.GetComponent<CircleCollider2D>().isTrigger = true;
             GameObject body = Obj("Body", carrot.transform);

@@ -16,10 +16,12 @@ public class JumpButtonController : MonoBehaviour, IPointerDownHandler, IPointer
     /* PUBLIC METHODS */
     public void OnPointerDown(PointerEventData eventData)
     {
+        player.Squash();
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
+        player.Jump();
     }
 
 

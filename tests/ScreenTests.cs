@@ -132,6 +132,29 @@ public class ScreenTests
         Assert.NotSame(settings, UIManager.Instance.settingsUI);
     }
 
+    [Fact]
+    public void TheInterstitialShowsAtEveryFifthGameOver()
+    {
+        TestBunny.StartRound();
+        // As GameManager leaves it after a first run's game over.
+        PlayerDataManager.Instance.InterstitialAdCounter = 4;
+
+        GameManager.Instance.OnGameOver();
+        Assert.Equal(1, Interstitials());
+        Assert.Equal(0, PlayerDataManager.Instance.InterstitialAdCounter);
+        for (int i = 0; i < 4; i++)
+            GameManager.Instance.OnGameOver();
+        Assert.Equal(1, Interstitials());
+        GameManager.Instance.OnGameOver();
+        Assert.Equal(2, Interstitials());
+        Assert.Same(UIManager.Instance.gameOverUI, UIManager.Instance.ActiveUI);
+    }
+
+    private static int Interstitials()
+    {
+        return Engine.Records.FindAll(r => r.Channel == "Ads" && r.Text.StartsWith("show " + MonetizationManager.UNITYADS_INTERSTITIAL + " ")).Count;
+    }
+
     private static void Back()
     {
         Engine.PressKey(KeyCode.Escape);

@@ -168,10 +168,11 @@ namespace UnityStandIn
         {
             for (int pass = 0; pass < 10; pass++)
             {
+                // Those woken during this pass start in the next one, after the ones already waiting.
                 bool any = false;
-                foreach (MonoBehaviour mb in behaviours.ToArray())
+                foreach (MonoBehaviour mb in behaviours.Where(b => !b.started && b.awoken && Receives(b)).ToArray())
                 {
-                    if (mb.started || !mb.awoken || !Receives(mb))
+                    if (mb.started || !Receives(mb))
                         continue;
                     mb.started = true;
                     any = true;

@@ -1,7 +1,7 @@
 // Stand-in for Unity's 2D physics queries (no rigid-body simulation): BoxCollider2D and
-// CircleCollider2D placed in world space through their transform (rotated and scaled), and
-// Physics2D raycasts that hit the enabled colliders on active objects in the layers asked for,
-// nearest first.
+// CircleCollider2D placed in world space through their transform (rotated and scaled), Physics2D
+// raycasts that hit the enabled colliders on active objects in the layers asked for, nearest
+// first, and circle overlaps.
 using System;
 using System.Collections.Generic;
 
@@ -21,6 +21,9 @@ namespace UnityEngine
 
         /// <summary>The distance along the ray (origin, unit direction) where it enters this collider, or -1.</summary>
         internal virtual float Intersect(Vector2 origin, Vector2 direction, float distance) { return -1f; }
+
+        /// <summary>Whether a circle in world space touches this collider.</summary>
+        internal virtual bool Overlaps(Vector2 center, float radius) { return false; }
     }
 
     public class BoxCollider2D : Collider2D
@@ -37,6 +40,15 @@ namespace UnityEngine
             if (!Slab(o.x - offset.x, d.x, size.x * 0.5f, ref enter, ref exit) || !Slab(o.y - offset.y, d.y, size.y * 0.5f, ref enter, ref exit))
                 return -1f;
             return enter;
+        }
+
+        internal override bool Overlaps(Vector2 center, float radius)
+        {
+            // The nearest point of the box, found in its own space and brought back to the world.
+            Vector3 local = transform.InverseTransformPoint(center);
+            Vector2 half = size * 0.5f;
+            var nearest = new Vector3(Math.Max(offset.x - half.x, Math.Min(offset.x + half.x, local.x)), Math.Max(offset.y - half.y, Math.Min(offset.y + half.y, local.y)), local.z);
+            return Vector2.Distance(transform.TransformPoint(nearest), center) <= radius;
         }
 
         private static bool Slab(float start, float delta, float half, ref float enter, ref float exit)
@@ -68,6 +80,12 @@ namespace UnityEngine
                 return -1f;
             float t = -b - (float)Math.Sqrt(discriminant);
             return t <= distance ? t : -1f;
+        }
+
+        internal override bool Overlaps(Vector2 center, float radius)
+        {
+            Vector3 scale = transform.lossyScale;
+            return Vector2.Distance(transform.TransformPoint(offset), center) <= radius + this.radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
         }
     }
 
@@ -106,6 +124,16 @@ namespace UnityEngine
             int count = Math.Min(hits.Count, results.Length);
             for (int i = 0; i < count; i++)
                 results[i] = hits[i];
+            return count;
+        }
+
+        /// <summary>Fills results with the colliders a circle touches and returns how many it wrote.</summary>
+        public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers)
+        {
+            int count = 0;
+            foreach (Collider2D collider in Collider2D.all.ToArray())
+                if (count < results.Length && collider.IsQueryable(layerMask) && collider.Overlaps(point, radius))
+                    results[count++] = collider;
             return count;
         }
     }
