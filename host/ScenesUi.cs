@@ -91,7 +91,10 @@ namespace Host
 
         private static MainMenuUIController BuildMainMenu(Transform canvas)
         {
-            var menu = Screen<MainMenuUIController>(canvas, "MainMenuUI", LocalizableElementId.Trajectory, LocalizableElementId.HeadStart, LocalizableElementId.Gachapon);
+            var menu = Screen<MainMenuUIController>(canvas, "MainMenuUI", LocalizableElementId.Gachapon);
+            // The boost buttons show once unlocked.
+            Label(Part<GameObject>(menu, "trajectoryBoost", "TrajectoryBoost").transform, "Trajectory", LocalizableElementId.Trajectory);
+            Label(Part<GameObject>(menu, "headstartBoost", "HeadstartBoost").transform, "HeadStart", LocalizableElementId.HeadStart);
             Clips(menu.GetComponent<Animator>(), "ShowSlide", "EnableInput", "HideSlide", "Disable");
             Label(menu.transform, "TitleScreenLogo", LocalizableElementId.TitleScreenLogo, LocalizableElementType.Image, true);
             Part<Text>(menu, "carrotsText", "Carrots");
@@ -102,6 +105,13 @@ namespace Host
                 "giftPopup", "GiftPopup", "exitGamePopup", "QuitGamePopup", "getCarrotsPopup", "GetCarrotsPopup",
                 "powerupAlreadyActivatedPopup", "PowerupAlreadyActivatedPopup");
             Label(menu.exitGamePopup.transform, "QuitTheGame", LocalizableElementId.QuitTheGame);
+            // Each popup's title, so the screen in use tells which popup is open.
+            Label(menu.trajectoryPopup.transform, "TrajectoryTitle", LocalizableElementId.Trajectory);
+            Label(menu.headstartPopup.transform, "HeadStartTitle", LocalizableElementId.HeadStart);
+            Label(menu.easterPopup.transform, "EasterPromotion", LocalizableElementId.EasterPromotion);
+            Label(menu.getCarrotsPopup, "NotEnoughCarrots", LocalizableElementId.NotEnoughCarrots);
+            Label(menu.powerupAlreadyActivatedPopup, "PowerUpAlreadyActivated", LocalizableElementId.PowerUpAlreadyActivated);
+            Part<Text>(menu, "giftPopupTitle", "GiftPopupTitle", menu.giftPopup.transform);
 
             // The gift box button and its timer sit on the main menu; GiftManager drives them.
             GiftManager gift = GameObject.Find("GiftManager").GetComponent<GiftManager>();

@@ -373,14 +373,17 @@ public class GameManager : MonoBehaviour
 
     public void UnMuteAudioForAds()
     {
-        // The was-muted flags are never cleared, so later unmute calls repeat for these channels.
+        // The flags are cleared, so a later unmute (every game over calls this) leaves alone a
+        // channel the player muted after the ad.
         if (wasMusicMuted)
         {
             MusicManager.Instance.UnMuteMusic();
+            wasMusicMuted = false;
         }
         if (wasSfxMuted)
         {
             SfxManager.Instance.UnMuteSfx();
+            wasSfxMuted = false;
         }
     }
 

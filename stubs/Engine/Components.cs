@@ -59,10 +59,14 @@ namespace UnityEngine
             triggers.Add(name);
             foreach (ClipEvent e in clipEvents)
                 if (e.trigger == name)
-                    Engine.ScheduleClipEvent(this, e.method, e.length);
+                    Engine.ScheduleClipEvent(this, name, e.method, e.length);
         }
 
-        public void ResetTrigger(string name) { triggers.Remove(name); }
+        public void ResetTrigger(string name)
+        {
+            triggers.Remove(name);
+            Engine.CancelClipEvents(this, name);
+        }
         public bool HasTrigger(string name) { return triggers.Contains(name); }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }

@@ -23,7 +23,8 @@ namespace UnityStandIn
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<UnityEngine.Object> destroyQueue = new List<UnityEngine.Object>();
         private static readonly List<(string Name, Action Build)> scenes = new List<(string, Action)>();
-        private static readonly List<(Animator Animator, string Method, float Due, bool Unscaled)> clipEvents = new List<(Animator, string, float, bool)>();
+        private static readonly List<(Animator Animator, string Trigger, string Method, float Due, bool Unscaled, int Update)> clipEvents = new List<(Animator, string, string, float, bool, int)>();
+        private static int animatorUpdates;
         private static readonly List<KeyCode> queuedKeys = new List<KeyCode>();
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         private static int pendingScene = -1;
@@ -490,14 +491,21 @@ namespace UnityStandIn
         #endregion
 
         #region Animator clip events
-        internal static void ScheduleClipEvent(Animator animator, string method, float length)
+        internal static void ScheduleClipEvent(Animator animator, string trigger, string method, float length)
         {
             bool unscaled = animator.updateMode == AnimatorUpdateMode.UnscaledTime;
-            clipEvents.Add((animator, method, (unscaled ? unscaledTime : time) + length, unscaled));
+            clipEvents.Add((animator, trigger, method, (unscaled ? unscaledTime : time) + length, unscaled, animatorUpdates));
+        }
+
+        /// <summary>A trigger reset before the animators' next update never starts its clip.</summary>
+        internal static void CancelClipEvents(Animator animator, string trigger)
+        {
+            clipEvents.RemoveAll(e => e.Animator == animator && e.Trigger == trigger && e.Update == animatorUpdates);
         }
 
         private static void FireClipEvents()
         {
+            animatorUpdates++;
             foreach (var e in clipEvents.ToArray())
             {
                 if ((e.Unscaled ? unscaledTime : time) < e.Due)
