@@ -42,5 +42,6 @@ public class HostTests
         Assert.Equal(9, bingo.tiles.Length);
         Assert.NotNull(bingo.tiles[8].transform.Find("StampRingAnimation"));
         Assert.Equal("QuitGamePopup", UIManager.Instance.mainMenuUI.exitGamePopup.name);
+        Assert.Empty(Engine.Errors);
     }
 }
