@@ -373,14 +373,16 @@ public class GameManager : MonoBehaviour
 
     public void UnMuteAudioForAds()
     {
-        // The was-muted flags are never cleared, so later unmute calls repeat for these channels.
+        // The was-muted flags are cleared here, so a later unmute never undoes the player's own mute.
         if (wasMusicMuted)
         {
             MusicManager.Instance.UnMuteMusic();
+            wasMusicMuted = false;
         }
         if (wasSfxMuted)
         {
             SfxManager.Instance.UnMuteSfx();
+            wasSfxMuted = false;
         }
     }
 
@@ -417,8 +419,10 @@ public class GameManager : MonoBehaviour
         }
 
         lastContinuedAtScore = player.Score;
-        // Adds continuePrice, so SetContinuePrice must run before Continue.
-        carrotsSpentOnContinues += continuePrice;
+        // Adds continuePrice, so SetContinuePrice must run before Continue; an ad continue costs no carrots.
+        if (!watchedAd) {
+            carrotsSpentOnContinues += continuePrice;
+        }
     }
 
     public void OnDeath()
