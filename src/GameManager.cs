@@ -420,8 +420,10 @@ public class GameManager : MonoBehaviour
         }
 
         lastContinuedAtScore = player.Score;
-        // Adds continuePrice, so SetContinuePrice must run before Continue.
-        carrotsSpentOnContinues += continuePrice;
+        // Adds continuePrice, so SetContinuePrice must run before Continue; an ad continue costs no carrots.
+        if (!watchedAd) {
+            carrotsSpentOnContinues += continuePrice;
+        }
     }
 
     public void OnDeath()
