@@ -23,7 +23,9 @@ namespace Host
             manager.inGameUI = BuildInGame(canvas);
             manager.bunniesUI = BuildBunniesUi(canvas, bunnies);
             manager.carrotShopUI = Screen<CarrotShopUIController>(canvas, "CarrotShopUI", LocalizableElementId.CarrotStore, LocalizableElementId.WatchAd);
-            manager.googlePlayGamesUI = Screen<GooglePlayGamesUIController>(canvas, "GooglePlayGamesUI", LocalizableElementId.SigningIn, LocalizableElementId.SignOut);
+            manager.googlePlayGamesUI = Screen<GooglePlayGamesUIController>(canvas, "GooglePlayGamesUI", LocalizableElementId.SignOut);
+            // "Signing in..." sits on the panel Show turns on while the sign-in is under way.
+            Label(Part<RectTransform>(manager.googlePlayGamesUI, "signingInUI", "SigningInUI"), "SigningIn", LocalizableElementId.SigningIn);
             manager.settingsUI = Screen<SettingsUIController>(canvas, "SettingsUI", LocalizableElementId.RestorePurchases, LocalizableElementId.ResetProgress, LocalizableElementId.Credits);
             Label(Part<GameObject>(manager.settingsUI, "restorePurchasesPopup", "RestorePurchasesPopup").transform, "RestoreSuccessful", LocalizableElementId.RestoreSuccessful);
             GameObject areYouSure = Part<GameObject>(manager.settingsUI, "resetProgressPopup", "ResetProgressPopup");
@@ -277,10 +279,12 @@ namespace Host
             Set(bingo.GetComponent<BingoSystemController>(), "bingoBunnies", System.Array.ConvertAll(BingoBunnies, id => bunnies[(int)id]));
             Animator animator = bingo.GetComponent<Animator>();
             Clips(animator, "Stamp", "OnStampCameIntoContactWithTile", "HidePopup", "DisablePopUp");
+            // The new card is in place within the second OnRewardShown waits before a bunny reward
+            // leaves for the shop: the clip's later events are lost once the screen is disabled.
             animator.AddClipEvent("PlayRewardAnimation", "OnOldBingoCardHidden", ClipLength);
             animator.AddClipEvent("PlayRewardAnimation", "OnRewardShown", 2 * ClipLength);
-            animator.AddClipEvent("PlayRewardAnimation", "OnOldRewardHidden", 6 * ClipLength);
-            animator.AddClipEvent("PlayRewardAnimation", "OnNewBingoCardShown", 7 * ClipLength);
+            animator.AddClipEvent("PlayRewardAnimation", "OnOldRewardHidden", 3 * ClipLength);
+            animator.AddClipEvent("PlayRewardAnimation", "OnNewBingoCardShown", 3.5f * ClipLength);
 
             GameObject tilesPanel = Part<GameObject>(bingo, "tilesPanel", "TilesPanel");
             var tiles = new List<GameObject>();
