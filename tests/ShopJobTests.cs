@@ -1,0 +1,341 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.Purchasing.IAPButton;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+using BunnyId = BunniesManager.BunnyId;
+
+/// <summary>
+/// Bingo, the bunny and carrot shops and the settings area, each job from its button on a
+/// returning player's game (reset progress: ScreenTests).
+/// </summary>
+public class ShopJobTests
+{
+    private static UIManager UI { get { return UIManager.Instance; } }
+    private static PlayerDataManager Data { get { return PlayerDataManager.Instance; } }
+    private static BunniesUIController Shop { get { return UI.bunniesUI; } }
+
+    [Fact]
+    public void ARoundsMatchIsStampedAfterTheRoundAndSaved()
+    {
+        TestBunny.StartRound(() => Card().Tiles[4] = FatOwned());
+        GameManager.Instance.OnGameOver();
+        Assert.Same(UI.bingoUI, UI.ActiveUI);
+
+        Engine.RunSeconds(3f);
+        Assert.True(UI.bingoUI.tiles[4].transform.Find("StampRing").gameObject.activeSelf);
+        Back();
+        Assert.Same(UI.gameOverUI, UI.ActiveUI);
+        TestGame.Start(Application.persistentDataPath);
+        Assert.True(Card().Tiles[4].IsCompleted);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ACompletedCardGivesItsBunnyInTheShopAndANewCard()
+    {
+        BingoCard card = null;
+        TestBunny.StartRound(() =>
+        {
+            card = Card();
+            foreach (int i in new[] { 0, 4, 8 })
+                card.Tiles[i] = FatOwned();
+        });
+        // A draw whose reward is a bingo bunny rather than carrots.
+        UnityEngine.Random.InitState(1);
+        GameManager.Instance.OnGameOver();
+        Engine.RunSeconds(8f);
+
+        Assert.True(Data.GetBunnyOwnership(((BingoSkinReward)card.Reward).SkinId));
+        Assert.Equal(1, Data.NumBingoCardsCompleted);
+        Assert.True(DateTime.Now - Data.LastTimeBingoCardWasCompleted < TimeSpan.FromMinutes(1));
+        Assert.NotSame(card, Card());
+        Assert.False(UI.bingoUI.tiles[0].transform.Find("StampRingAnimation").gameObject.activeSelf);
+        Assert.True(Recorded("achievement ACHIEVEMENT_ID_BINGO at 100%"));
+        Assert.Same(Shop, UI.ActiveUI);
+        Assert.True(Shop.panels[3].gameObject.activeSelf);
+        Assert.All(Shop.tabs_Disabled, tab => Assert.False(tab.interactable));
+        Back();
+        Assert.Same(UI.gameOverUI, UI.ActiveUI);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void OnItsCooldownTheCardIsNotCheckedAndShowsTheCountdown()
+    {
+        TestBunny.StartRound(() =>
+        {
+            Data.LastTimeBingoCardWasCompleted = DateTime.Now.AddHours(-1);
+            Card().Tiles[4] = FatOwned();
+        });
+        GameManager.Instance.OnGameOver();
+        Assert.Same(UI.gameOverUI, UI.ActiveUI);
+
+        UI.gameOverUI.OnBingoButtonClicked();
+        Engine.RunFrames(1);
+        Assert.True(UI.bingoUI.transform.Find("hourglassPanel").gameObject.activeSelf);
+        Text countdown = UI.bingoUI.transform.Find("Countdown").GetComponent<Text>();
+        Assert.StartsWith("22:59:5", countdown.text);
+        string before = countdown.text;
+        Engine.RunSeconds(2f);
+        Assert.NotEqual(before, countdown.text);
+        Assert.False(Card().Tiles[4].IsCompleted);
+        Back();
+        Assert.Same(UI.mainMenuUI, UI.ActiveUI);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheTabsShowTheirPanelAndLockedBunniesTellHowTheyUnlock()
+    {
+        Returning();
+        Data.NewBunniesAvailable = true;
+        UI.ShowBunniesUI(false);
+        Assert.False(Data.NewBunniesAvailable);
+        Shop.ShowPanel(2);
+        Assert.True(Shop.panels[2].gameObject.activeSelf);
+
+        Shop.ShowPanel(3);
+        Text unlock = GameHost.FindObject("UnlockAtMountainText").GetComponent<Text>();
+        Tile(BunnyId.MANIACBUNNY).OnClick();
+        Assert.Equal("Unlocks at mountain 2", unlock.text);
+        Tile(BunnyId.BONEBUNNY).OnClick();
+        Assert.Equal("Unlocks at mountain ???", unlock.text);
+        Tile(BunnyId.ZOMBIEBUNNY).OnClick();
+        Assert.True(Shop.bingoBunnyPopup.gameObject.activeSelf);
+        Back();
+        Assert.False(Shop.shopPopupsContainer.gameObject.activeSelf);
+        Back();
+        Assert.Same(UI.mainMenuUI, UI.ActiveUI);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void BuyingABunnyWithCarrotsOwnsAndSelectsItButNotWithoutThem()
+    {
+        Returning();
+        Data.Carrots = 300;
+        UI.ShowBunniesUI(false);
+        Tile(BunnyId.SPOOKYBUNNY).OnClick();
+        Shop.OnBuyBunnyClick();
+        Assert.Equal(50, Data.Carrots);
+        Assert.True(Data.GetBunnyOwnership(BunnyId.SPOOKYBUNNY));
+        Assert.Equal(BunnyId.SPOOKYBUNNY, Data.SelectedBunnyId);
+        Assert.True(Recorded("CarrotsSpent {Amount=250, Reason=bunny}"));
+
+        Tile(BunnyId.POOBUNNY).OnClick();
+        Shop.OnBuyBunnyClick();
+        Assert.Equal(50, Data.Carrots);
+        Assert.False(Data.GetBunnyOwnership(BunnyId.POOBUNNY));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void APremiumBunnyIsOwnedOnlyWhenTheStorePays()
+    {
+        Returning();
+        UI.ShowBunniesUI(false);
+        Shop.ShowPanel(2);
+        Tile(BunnyId.GROOVYBUNNY).OnClick();
+        Assert.True(Shop.premiumBunny1Popup.gameObject.activeSelf);
+        GameHost.Execute("buy premiumbunny1");
+        Assert.False(Data.GetBunnyOwnership(BunnyId.GROOVYBUNNY));
+
+        IAPButtonStoreManager.Instance.PayNextPurchase();
+        GameHost.Execute("buy premiumbunny1");
+        Assert.True(Data.GetBunnyOwnership(BunnyId.GROOVYBUNNY));
+        Assert.Equal(BunnyId.GROOVYBUNNY, Data.SelectedBunnyId);
+        Assert.True(Recorded("business 99 USD Bunny/premiumbunny1 cart BunnyShop"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheSelectedBunnyAndItsThemeComeBackAtTheNextStart()
+    {
+        string folder = Returning();
+        Data.SetBunnyOwnership(BunnyId.FROSTYBUNNY, true);
+        UI.ShowBunniesUI(false);
+        Tile(BunnyId.FROSTYBUNNY).OnClick();
+        // Leaving the game saves PlayerPrefs.
+        PlayerPrefs.Save();
+
+        TestGame.Start(folder);
+        Assert.Equal(BunnyId.FROSTYBUNNY, PlayerController.instance.SelectedBunny.bunnyId);
+        Assert.Equal(ThemeId.Frosty, ThemeManager.Instance.CurrentTheme.Id);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheGachaponGivesATrialRoundWithAnUnownedBunnyAfterAFinishedAd()
+    {
+        Returning();
+        UI.mainMenuUI.OnGachaponClick();
+        Engine.RunSeconds(1f);
+        Assert.True(Shop.panels[1].gameObject.activeSelf);
+        Shop.OnWatchGachaponVideoClick();
+        Assert.True(Shop.gachaponDisabledVideoAdButton.gameObject.activeSelf);
+
+        Shop.ShowPanel(1);
+        Advertisement.SetNextResult(ShowResult.Finished);
+        Shop.OnWatchGachaponVideoClick();
+        Engine.RunSeconds(3f);
+        BunnyId trial = Shop.gachapon.bunnyId;
+        Assert.False(Data.GetBunnyOwnership(trial));
+        Assert.Equal(1, Data.GachaponBunnyRoundsLeft);
+        Assert.True(Recorded("achievement ACHIEVEMENT_ID_GACHAPON at 100%"));
+        Shop.OnGachaponTryClick();
+        Engine.RunSeconds(1f);
+        Assert.Same(UI.inGameUI, UI.ActiveUI);
+        Assert.Equal(trial, PlayerController.instance.SelectedBunny.bunnyId);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void SharingANewBunnyGivesAHundredCarrots()
+    {
+        Returning();
+        Data.Carrots = 250;
+        UI.ShowBunniesUI(false);
+        Tile(BunnyId.SPOOKYBUNNY).OnClick();
+        Shop.OnBuyBunnyClick();
+        Shop.newBunnyAnimation.OnShareClick();
+        Engine.RunSeconds(1f);
+
+        Assert.True(Recorded("share \"\" with " + Path.Combine(Application.persistentDataPath, "FatBunny.png")));
+        Assert.Equal(100, Data.Carrots);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheCarrotShopGivesAHundredCarrotsForAFinishedAd()
+    {
+        Returning();
+        UI.ShowBunniesUI(false);
+        Shop.OnGetCarrotsClick();
+        Engine.RunSeconds(1f);
+        Assert.Same(UI.carrotShopUI, UI.ActiveUI);
+        UI.carrotShopUI.OnWatchVideoAdClick();
+        Assert.Equal(0, Data.Carrots);
+
+        Advertisement.SetNextResult(ShowResult.Finished);
+        UI.carrotShopUI.OnWatchVideoAdClick();
+        Assert.Equal(100, Data.Carrots);
+        Assert.True(Recorded("CarrotsEarned {Amount=100, Reason=unityad}"));
+        Back();
+        Assert.Same(UI.mainMenuUI, UI.ActiveUI);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ACarrotPackPaysItsCarrotsOnlyWhenTheStorePays()
+    {
+        Returning();
+        UI.ShowCarrotShopUI(false);
+        GameHost.Execute("buy carrotpack1");
+        Assert.Equal(0, Data.Carrots);
+
+        IAPButtonStoreManager.Instance.PayNextPurchase();
+        GameHost.Execute("buy carrotpack1");
+        IAPButtonStoreManager.Instance.PayNextPurchase();
+        GameHost.Execute("buy carrotpack2");
+        Assert.Equal(11000, Data.Carrots);
+        Assert.Equal("11000", UI.carrotShopUI.carrotsText.text);
+        Assert.True(Recorded("business 699 USD CarrotPack/carrotpack2 cart CarrotShop"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void RestorePurchasesSaysSoOnTheSettingsScreenOnly()
+    {
+        Returning();
+        GameManager.Instance.OnRestorePurchases();
+        Assert.False(UI.settingsUI.restorePurchasesPopup.activeInHierarchy);
+        UI.ShowSettingsUI(false);
+        GameManager.Instance.OnRestorePurchases();
+        Assert.True(UI.settingsUI.restorePurchasesPopup.activeSelf);
+        Back();
+        Assert.False(UI.settingsUI.restorePurchasesPopup.activeSelf);
+        Assert.Same(UI.settingsUI, UI.ActiveUI);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Theory]
+    [InlineData("en_US.UTF-8", "Developed by", "VelveZo")]
+    [InlineData("zh_CN.UTF-8", "由VelveZo开发", "")]
+    public void TheCreditsNameTheDeveloperInTheLanguagesWordOrder(string locale, string developedBy, string name)
+    {
+        string previous = Environment.GetEnvironmentVariable("LC_ALL");
+        Environment.SetEnvironmentVariable("LC_ALL", locale);
+        try
+        {
+            Returning();
+            UI.ShowSettingsUI(false);
+            UI.ShowCreditsUI(false);
+            Engine.RunSeconds(1f);
+            Assert.Equal(developedBy, GameHost.FindObject("developedByText").GetComponent<Text>().text);
+            Assert.Equal(name, GameHost.FindObject("velveZoText").GetComponent<Text>().text);
+            Back();
+            Assert.Same(UI.settingsUI, UI.ActiveUI);
+            Assert.Empty(Engine.Errors);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("LC_ALL", previous);
+        }
+    }
+
+    [Fact]
+    public void PlayGamesShowsAchievementsAndLeaderboardsAndSignsOutAndInAgain()
+    {
+        Returning();
+        UI.ShowSettingsUI(false);
+        UI.ShowGooglePlayGamesUI(false);
+        GooglePlayGamesUIController playGames = UI.googlePlayGamesUI;
+        GameObject signingIn = GameHost.FindObject("SigningIn");
+        Assert.False(signingIn.activeInHierarchy);
+        playGames.OnAchievementsClick();
+        playGames.OnLeaderboardsClick();
+        playGames.OnSignOutClick();
+        Engine.RunSeconds(1f);
+        Assert.Same(UI.settingsUI, UI.ActiveUI);
+        Assert.False(GooglePlayGamesManager.Instance.IsSignedIn);
+
+        UI.ShowGooglePlayGamesUI(false);
+        Assert.True(signingIn.activeInHierarchy);
+        Assert.True(GooglePlayGamesManager.Instance.IsSignedIn);
+        Engine.RunSeconds(3f);
+        Assert.False(signingIn.activeInHierarchy);
+        Assert.Equal(new[] { "signed in as the local player (silently)", "achievements shown", "leaderboards shown", "signed out", "signed in as the local player" },
+            Engine.Records.FindAll(r => r.Channel == "Play Games").ConvertAll(r => r.Text));
+        Assert.Empty(Engine.Errors);
+    }
+
+    private static string Returning()
+    {
+        string folder = TestGame.Start();
+        Data.TutorialCompleted = true;
+        Data.SaveData();
+        return TestGame.Start(folder);
+    }
+
+    private static bool Recorded(string text) { return Engine.Records.Exists(r => r.Text == text); }
+
+    private static BingoCard Card() { return BingoSystemController.instance.CurrentCard; }
+
+    private static BingoTile FatOwned() { return new BingoTile(BunnyId.FATBUNNY, BingoCondition.Buy, null); }
+
+    private static ShopBunnyController Tile(BunnyId id)
+    {
+        return GameHost.FindObject("Tile_" + id).GetComponent<ShopBunnyController>();
+    }
+
+    private static void Back()
+    {
+        Engine.PressKey(KeyCode.Escape);
+        Engine.RunSeconds(1f);
+    }
+}
