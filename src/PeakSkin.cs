@@ -6,10 +6,6 @@ using UnityEngine;
 /// </summary>
 public class PeakSkin : MonoBehaviour
 {
-    /// <summary>
-    /// The skin stands on the peak as the player's bunny stands on a platform.
-    /// </summary>
-    private const float CENTER_ABOVE_GROUND = 0.471f;
     private const float REACH_RADIUS = 0.6f;
 
     private Mountain mountain;
@@ -25,7 +21,8 @@ public class PeakSkin : MonoBehaviour
 
         GameObject peak = mountain.PeakPlatform;
         Vector3 position = peak.transform.position;
-        position.y = Landform.GetCornerOfPlatform(peak, PlatformCorner.UpperLeft).y + CENTER_ABOVE_GROUND;
+        position.y = Landform.GetCornerOfPlatform(peak, PlatformCorner.UpperLeft).y + PlayerController.CENTER_ABOVE_GROUND;
+        // It stands on the peak as the player's bunny stands on a platform.
         position.z = WorldManager.Instance.terrainContainer.transform.position.z;
         transform.position = position;
 

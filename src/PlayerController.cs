@@ -28,7 +28,7 @@ public class PlayerController : MonoBehaviour
     /// The bunny's centre sits this far above the top of the platform it stands on (0.971 above the
     /// platform's centre, as Mountain's jump solve takes it).
     /// </summary>
-    private const float CENTER_ABOVE_GROUND = 0.471f;
+    public const float CENTER_ABOVE_GROUND = 0.471f;
     private const float BODY_RADIUS = 0.45f;
 
     /// <summary>

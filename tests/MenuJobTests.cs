@@ -59,7 +59,7 @@ public class MenuJobTests
     public void ARoundStartsFromHowToPlaysBackButtonAndFromTheMainMenusPlayButton()
     {
         TestGame.Start();
-        Press(KeyCode.Escape);
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(Ui.tutorialUI, Ui.ActiveUI);
         Assert.Equal(1, Data.RoundsPlayed);
 
@@ -92,7 +92,7 @@ public class MenuJobTests
         Assert.Equal(1, Count("Play Games", "achievement " + GooglePlayGamesManager.Achievements.UseTrajectory));
 
         // Back on the menu with too few carrots; an ad does it.
-        Press(KeyCode.Escape);
+        TestGame.Press(KeyCode.Escape);
         menu = Ui.mainMenuUI;
         menu.ShowPopup(menu.trajectoryPopup.gameObject);
         menu.OnBuyTrajectoryWithCarrots();
@@ -166,7 +166,7 @@ public class MenuJobTests
         BuyBundle();
         Assert.True(new[] { BunnyId.EASTERBUNNY, BunnyId.GROOVYBUNNY, BunnyId.SUPERBUNNY }.All(Data.GetBunnyOwnership));
         Assert.Equal(1, Count("GameAnalytics", "business 99 USD Bunny/bundle1"));
-        Press(KeyCode.Escape);
+        TestGame.Press(KeyCode.Escape);
         Assert.False(menu.easterPromoButton.activeSelf);
         Assert.Empty(Engine.Errors);
     }
@@ -176,9 +176,9 @@ public class MenuJobTests
     {
         var menu = Returning();
         menu.OnGiftButtonClick(menu.giftPopup.gameObject);
-        Press(KeyCode.Escape);
+        TestGame.Press(KeyCode.Escape);
         Assert.False(menu.mainMenuPopups.gameObject.activeSelf);
-        Press(KeyCode.Escape);
+        TestGame.Press(KeyCode.Escape);
         Assert.True(menu.exitGamePopup.activeInHierarchy);
         Game.QuitGame();
         Assert.True(Engine.QuitRequested);
@@ -221,9 +221,9 @@ public class MenuJobTests
     public void ADevelopmentBuildsArrowKeyChangesTheBunnyAndCSavesAScreenshot()
     {
         Returning(null, true);
-        Press(KeyCode.UpArrow);
+        TestGame.Press(KeyCode.UpArrow);
         Assert.Equal(BunnyId.FATBUNNY + 1, BunniesManager.Instance.SelectedBunnyId);
-        Press(KeyCode.C);
+        TestGame.Press(KeyCode.C);
         Assert.Single(Directory.GetFiles(Path.Combine(folder, "Screenshots"), "Screenshot_*.png"));
         Assert.Empty(Engine.Errors);
     }
@@ -251,8 +251,6 @@ public class MenuJobTests
     {
         IAPButtonStoreManager.Instance.InitiatePurchase(MonetizationManager.VELVEZO_BUNDLE_ID + ".bundle1", Game.FullfillPurchase, Game.HandleFailedPurchase);
     }
-
-    private static void Press(KeyCode key) { Engine.PressKey(key); Engine.RunSeconds(1f); }
 
     private static bool Playing(Music id) { return MusicManager.Instance.musicList.First(m => m.id == id).audioSource.isPlaying; }
 

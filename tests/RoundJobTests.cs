@@ -27,7 +27,7 @@ public class RoundJobTests
         Assert.True(howToPlay.animator.HasTrigger("Previous"));
 
         // Back does what OK does: the tutorial round starts.
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.False(howToPlay.gameObject.activeSelf);
         Assert.Same(UIManager.Instance.tutorialUI, UIManager.Instance.ActiveUI);
         Assert.True(PlayerController.instance.isControllable);
@@ -96,7 +96,7 @@ public class RoundJobTests
         GameObject button = Host.GameHost.Find<JumpButtonController>(true).gameObject;
         Engine.PointerDown(button);
         Engine.RunFrames(10);
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(InGame.pauseMenu.HasTrigger("Show"));
         Engine.PointerUp(button);
@@ -243,7 +243,7 @@ public class RoundJobTests
         gameOver.OnWatchAdForDoubleCarrots();
         Assert.Equal("+" + 2 * collected, gameOver.carrotsText.text);
 
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(UIManager.Instance.mainMenuUI, UIManager.Instance.ActiveUI);
         Assert.Equal(2 * collected + "", UIManager.Instance.mainMenuUI.carrotsText.text);
         Assert.Empty(Engine.Errors);
@@ -273,9 +273,4 @@ public class RoundJobTests
         return flats[flats.IndexOf(TestBunny.FlatUnderBunny()) + 1];
     }
 
-    private static void Back()
-    {
-        Engine.PressKey(KeyCode.Escape);
-        Engine.RunSeconds(1f);
-    }
 }

@@ -54,9 +54,9 @@ public class ScreenTests
         ui.ShowSettingsUI(false);
         Engine.RunSeconds(1f);
 
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(ui.mainMenuUI, ui.ActiveUI);
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.True(ui.mainMenuUI.exitGamePopup.activeInHierarchy);
     }
 
@@ -67,7 +67,7 @@ public class ScreenTests
         UIManager.Instance.ShowBunniesUI(false);
         Engine.RunSeconds(1f);
         BunniesUIController shop = UIManager.Instance.bunniesUI;
-        ShopBunnyController fat = Tile(BunnyId.FATBUNNY), spooky = Tile(BunnyId.SPOOKYBUNNY), bone = Tile(BunnyId.BONEBUNNY);
+        ShopBunnyController fat = TestGame.Tile(BunnyId.FATBUNNY), spooky = TestGame.Tile(BunnyId.SPOOKYBUNNY), bone = TestGame.Tile(BunnyId.BONEBUNNY);
 
         Assert.False(fat.lockIcon.activeSelf);
         Assert.True(fat.IsSelected);
@@ -103,7 +103,7 @@ public class ScreenTests
             TestGame.Start();
             UIManager.Instance.ShowBunniesUI(false);
             PlayerDataManager.Instance.Carrots = 1000;
-            Tile(BunnyId.SPOOKYBUNNY).OnClick();
+            TestGame.Tile(BunnyId.SPOOKYBUNNY).OnClick();
             Assert.Equal(text, UIManager.Instance.bunniesUI.shopBunnyPopupText.text);
         }
         finally
@@ -155,14 +155,5 @@ public class ScreenTests
         return Engine.Records.FindAll(r => r.Channel == "Ads" && r.Text.StartsWith("show " + MonetizationManager.UNITYADS_INTERSTITIAL + " ")).Count;
     }
 
-    private static void Back()
-    {
-        Engine.PressKey(KeyCode.Escape);
-        Engine.RunSeconds(1f);
-    }
 
-    private static ShopBunnyController Tile(BunnyId id)
-    {
-        return Host.GameHost.FindObject("Tile_" + id).GetComponent<ShopBunnyController>();
-    }
 }

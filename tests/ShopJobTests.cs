@@ -28,7 +28,7 @@ public class ShopJobTests
 
         Engine.RunSeconds(3f);
         Assert.True(UI.bingoUI.tiles[4].transform.Find("StampRing").gameObject.activeSelf);
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.gameOverUI, UI.ActiveUI);
         TestGame.Start(Application.persistentDataPath);
         Assert.True(Card().Tiles[4].IsCompleted);
@@ -59,7 +59,7 @@ public class ShopJobTests
         Assert.Same(Shop, UI.ActiveUI);
         Assert.True(Shop.panels[3].gameObject.activeSelf);
         Assert.All(Shop.tabs_Disabled, tab => Assert.False(tab.interactable));
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.gameOverUI, UI.ActiveUI);
         Assert.Empty(Engine.Errors);
     }
@@ -84,7 +84,7 @@ public class ShopJobTests
         Engine.RunSeconds(2f);
         Assert.NotEqual(before, countdown.text);
         Assert.False(Card().Tiles[4].IsCompleted);
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.mainMenuUI, UI.ActiveUI);
         Assert.Empty(Engine.Errors);
     }
@@ -92,7 +92,7 @@ public class ShopJobTests
     [Fact]
     public void TheTabsShowTheirPanelAndLockedBunniesTellHowTheyUnlock()
     {
-        Returning();
+        TestGame.StartReturning();
         Data.NewBunniesAvailable = true;
         UI.ShowBunniesUI(false);
         Assert.False(Data.NewBunniesAvailable);
@@ -101,15 +101,15 @@ public class ShopJobTests
 
         Shop.ShowPanel(3);
         Text unlock = GameHost.FindObject("UnlockAtMountainText").GetComponent<Text>();
-        Tile(BunnyId.MANIACBUNNY).OnClick();
+        TestGame.Tile(BunnyId.MANIACBUNNY).OnClick();
         Assert.Equal("Unlocks at mountain 2", unlock.text);
-        Tile(BunnyId.BONEBUNNY).OnClick();
+        TestGame.Tile(BunnyId.BONEBUNNY).OnClick();
         Assert.Equal("Unlocks at mountain ???", unlock.text);
-        Tile(BunnyId.ZOMBIEBUNNY).OnClick();
+        TestGame.Tile(BunnyId.ZOMBIEBUNNY).OnClick();
         Assert.True(Shop.bingoBunnyPopup.gameObject.activeSelf);
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.False(Shop.shopPopupsContainer.gameObject.activeSelf);
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.mainMenuUI, UI.ActiveUI);
         Assert.Empty(Engine.Errors);
     }
@@ -117,17 +117,17 @@ public class ShopJobTests
     [Fact]
     public void BuyingABunnyWithCarrotsOwnsAndSelectsItButNotWithoutThem()
     {
-        Returning();
+        TestGame.StartReturning();
         Data.Carrots = 300;
         UI.ShowBunniesUI(false);
-        Tile(BunnyId.SPOOKYBUNNY).OnClick();
+        TestGame.Tile(BunnyId.SPOOKYBUNNY).OnClick();
         Shop.OnBuyBunnyClick();
         Assert.Equal(50, Data.Carrots);
         Assert.True(Data.GetBunnyOwnership(BunnyId.SPOOKYBUNNY));
         Assert.Equal(BunnyId.SPOOKYBUNNY, Data.SelectedBunnyId);
         Assert.True(Recorded("CarrotsSpent {Amount=250, Reason=bunny}"));
 
-        Tile(BunnyId.POOBUNNY).OnClick();
+        TestGame.Tile(BunnyId.POOBUNNY).OnClick();
         Shop.OnBuyBunnyClick();
         Assert.Equal(50, Data.Carrots);
         Assert.False(Data.GetBunnyOwnership(BunnyId.POOBUNNY));
@@ -137,10 +137,10 @@ public class ShopJobTests
     [Fact]
     public void APremiumBunnyIsOwnedOnlyWhenTheStorePays()
     {
-        Returning();
+        TestGame.StartReturning();
         UI.ShowBunniesUI(false);
         Shop.ShowPanel(2);
-        Tile(BunnyId.GROOVYBUNNY).OnClick();
+        TestGame.Tile(BunnyId.GROOVYBUNNY).OnClick();
         Assert.True(Shop.premiumBunny1Popup.gameObject.activeSelf);
         GameHost.Execute("buy premiumbunny1");
         Assert.False(Data.GetBunnyOwnership(BunnyId.GROOVYBUNNY));
@@ -156,10 +156,10 @@ public class ShopJobTests
     [Fact]
     public void TheSelectedBunnyAndItsThemeComeBackAtTheNextStart()
     {
-        string folder = Returning();
+        string folder = TestGame.StartReturning();
         Data.SetBunnyOwnership(BunnyId.FROSTYBUNNY, true);
         UI.ShowBunniesUI(false);
-        Tile(BunnyId.FROSTYBUNNY).OnClick();
+        TestGame.Tile(BunnyId.FROSTYBUNNY).OnClick();
         // Leaving the game saves PlayerPrefs.
         PlayerPrefs.Save();
 
@@ -172,7 +172,7 @@ public class ShopJobTests
     [Fact]
     public void TheGachaponGivesATrialRoundWithAnUnownedBunnyAfterAFinishedAd()
     {
-        Returning();
+        TestGame.StartReturning();
         UI.mainMenuUI.OnGachaponClick();
         Engine.RunSeconds(1f);
         Assert.True(Shop.panels[1].gameObject.activeSelf);
@@ -197,10 +197,10 @@ public class ShopJobTests
     [Fact]
     public void SharingANewBunnyGivesAHundredCarrots()
     {
-        Returning();
+        TestGame.StartReturning();
         Data.Carrots = 250;
         UI.ShowBunniesUI(false);
-        Tile(BunnyId.SPOOKYBUNNY).OnClick();
+        TestGame.Tile(BunnyId.SPOOKYBUNNY).OnClick();
         Shop.OnBuyBunnyClick();
         Shop.newBunnyAnimation.OnShareClick();
         Engine.RunSeconds(1f);
@@ -213,7 +213,7 @@ public class ShopJobTests
     [Fact]
     public void TheCarrotShopGivesAHundredCarrotsForAFinishedAd()
     {
-        Returning();
+        TestGame.StartReturning();
         UI.ShowBunniesUI(false);
         Shop.OnGetCarrotsClick();
         Engine.RunSeconds(1f);
@@ -225,7 +225,7 @@ public class ShopJobTests
         UI.carrotShopUI.OnWatchVideoAdClick();
         Assert.Equal(100, Data.Carrots);
         Assert.True(Recorded("CarrotsEarned {Amount=100, Reason=unityad}"));
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.mainMenuUI, UI.ActiveUI);
         Assert.Empty(Engine.Errors);
     }
@@ -233,7 +233,7 @@ public class ShopJobTests
     [Fact]
     public void ACarrotPackPaysItsCarrotsOnlyWhenTheStorePays()
     {
-        Returning();
+        TestGame.StartReturning();
         UI.ShowCarrotShopUI(false);
         GameHost.Execute("buy carrotpack1");
         Assert.Equal(0, Data.Carrots);
@@ -251,13 +251,13 @@ public class ShopJobTests
     [Fact]
     public void RestorePurchasesSaysSoOnTheSettingsScreenOnly()
     {
-        Returning();
+        TestGame.StartReturning();
         GameManager.Instance.OnRestorePurchases();
         Assert.False(UI.settingsUI.restorePurchasesPopup.activeInHierarchy);
         UI.ShowSettingsUI(false);
         GameManager.Instance.OnRestorePurchases();
         Assert.True(UI.settingsUI.restorePurchasesPopup.activeSelf);
-        Back();
+        TestGame.Press(KeyCode.Escape);
         Assert.False(UI.settingsUI.restorePurchasesPopup.activeSelf);
         Assert.Same(UI.settingsUI, UI.ActiveUI);
         Assert.Empty(Engine.Errors);
@@ -272,13 +272,13 @@ public class ShopJobTests
         Environment.SetEnvironmentVariable("LC_ALL", locale);
         try
         {
-            Returning();
+            TestGame.StartReturning();
             UI.ShowSettingsUI(false);
             UI.ShowCreditsUI(false);
             Engine.RunSeconds(1f);
             Assert.Equal(developedBy, GameHost.FindObject("developedByText").GetComponent<Text>().text);
             Assert.Equal(name, GameHost.FindObject("velveZoText").GetComponent<Text>().text);
-            Back();
+            TestGame.Press(KeyCode.Escape);
             Assert.Same(UI.settingsUI, UI.ActiveUI);
             Assert.Empty(Engine.Errors);
         }
@@ -291,7 +291,7 @@ public class ShopJobTests
     [Fact]
     public void PlayGamesShowsAchievementsAndLeaderboardsAndSignsOutAndInAgain()
     {
-        Returning();
+        TestGame.StartReturning();
         UI.ShowSettingsUI(false);
         UI.ShowGooglePlayGamesUI(false);
         GooglePlayGamesUIController playGames = UI.googlePlayGamesUI;
@@ -314,28 +314,11 @@ public class ShopJobTests
         Assert.Empty(Engine.Errors);
     }
 
-    private static string Returning()
-    {
-        string folder = TestGame.Start();
-        Data.TutorialCompleted = true;
-        Data.SaveData();
-        return TestGame.Start(folder);
-    }
-
     private static bool Recorded(string text) { return Engine.Records.Exists(r => r.Text == text); }
 
     private static BingoCard Card() { return BingoSystemController.instance.CurrentCard; }
 
     private static BingoTile FatOwned() { return new BingoTile(BunnyId.FATBUNNY, BingoCondition.Buy, null); }
 
-    private static ShopBunnyController Tile(BunnyId id)
-    {
-        return GameHost.FindObject("Tile_" + id).GetComponent<ShopBunnyController>();
-    }
 
-    private static void Back()
-    {
-        Engine.PressKey(KeyCode.Escape);
-        Engine.RunSeconds(1f);
-    }
 }

@@ -13,6 +13,27 @@ public static class TestGame
         return Path.Combine(Path.GetTempPath(), "bunny-tests", Guid.NewGuid().ToString("N"));
     }
 
+    /// <summary>Starts a returning player (the tutorial done) on the main menu; returns the data folder.</summary>
+    public static string StartReturning()
+    {
+        string folder = Start();
+        PlayerDataManager.Instance.TutorialCompleted = true;
+        PlayerDataManager.Instance.SaveData();
+        return Start(folder);
+    }
+
+    /// <summary>Presses a key (Escape is the back button) and lets its effects play out.</summary>
+    public static void Press(UnityEngine.KeyCode key)
+    {
+        Engine.PressKey(key);
+        Engine.RunSeconds(1f);
+    }
+
+    public static ShopBunnyController Tile(BunniesManager.BunnyId id)
+    {
+        return GameHost.FindObject("Tile_" + id).GetComponent<ShopBunnyController>();
+    }
+
     /// <summary>Starts (or restarts, on the same data folder) and returns the data folder.</summary>
     public static string Start(string dataFolder = null)
     {
@@ -29,17 +50,12 @@ public static class TestGame
 /// </summary>
 public static class TestBunny
 {
-    private const float CenterAboveGround = 0.471f;
-
     public const int Seed = 7;
 
     /// <summary>Starts a round for a returning player; before is what the main menu does first.</summary>
     public static PlayerController StartRound(System.Action before = null)
     {
-        string folder = TestGame.Start();
-        PlayerDataManager.Instance.TutorialCompleted = true;
-        PlayerDataManager.Instance.SaveData();
-        TestGame.Start(folder);
+        TestGame.StartReturning();
         // A world of known shape: GameManager seeds Random with the clock before it builds one.
         UnityEngine.Random.InitState(Seed);
         GameManager.Instance.InitializeWorld();
@@ -123,7 +139,7 @@ public static class TestBunny
             UnityEngine.Vector2 baseVelocity = PlayerController.instance.BASE_JUMP_VELOCITY;
             float vx = baseVelocity.x * System.Math.Min(1f + PlayerController.CHARGE_RATE * frames / 60f, PlayerController.MAX_JUMP_MULTIPLIER);
             X0 = feet.x;
-            Y0 = feet.y - CenterAboveGround;
+            Y0 = feet.y - PlayerController.CENTER_ABOVE_GROUND;
             ratio = baseVelocity.y / baseVelocity.x;
             a = -PlayerController.instance.GRAVITY.y / (2f * vx * vx);
         }
