@@ -139,10 +139,12 @@ namespace Host
         {
             GameObject go = Obj("PlayerController", null, typeof(PlayerController));
             go.transform.position = new Vector3(-6f, 0.471f, 0f);
-            // One Bunny per BunnyId, in the enum's order, which BunniesManager.ToggleBunny assumes.
+            // One Bunny per BunnyId, in the enum's order, which BunniesManager.ToggleBunny assumes, up
+            // to CACTUSBUNNY: the last three ids have no name in the game's dictionary.
             var roster = new List<Bunny>();
             foreach (BunnyId id in Enum.GetValues(typeof(BunnyId)))
-                roster.Add(BuildBunny(id, go.transform));
+                if (id <= BunnyId.CACTUSBUNNY)
+                    roster.Add(BuildBunny(id, go.transform));
             bunnies = roster.ToArray();
             return go.GetComponent<PlayerController>();
         }
@@ -165,8 +167,8 @@ namespace Host
             return bunny;
         }
 
-        /// <summary>The name id whose name is the bunny's (FATCATGIRL reads CatGirlBunny). Six ids
-        /// (SAUDIGAMER, FAKE, PLUMBER, FARMER, CHEF, IDOL) have none; they keep the enum's first id.</summary>
+        /// <summary>The name id whose name is the bunny's (FATCATGIRL reads CatGirlBunny). Three ids
+        /// (SAUDIGAMER, FAKE, PLUMBER) have none; they keep the enum's first id.</summary>
         private static LocalizableElementId NameId(BunnyId id)
         {
             string name = id.ToString();
@@ -187,7 +189,6 @@ namespace Host
             {
                 case BunnyId.FROSTYBUNNY: return ThemeId.Frosty;
                 case BunnyId.GROOVYBUNNY: return ThemeId.Disco;
-                case BunnyId.IDOLBUNNY: return ThemeId.Idol;
                 case BunnyId.EASTERBUNNY: return ThemeId.Easter;
                 case BunnyId.MONEYGODBUNNY: return ThemeId.MoneyGod;
                 case BunnyId.RUSKIBUNNY: return ThemeId.Ruski;

@@ -288,7 +288,9 @@ namespace Host
             bingo.gameObject.AddComponent<BingoSystemController>();
             Set(bingo.GetComponent<BingoSystemController>(), "bingoBunnies", System.Array.ConvertAll(BingoBunnies, id => bunnies[(int)id]));
             Animator animator = bingo.GetComponent<Animator>();
-            Clips(animator, "Stamp", "OnStampCameIntoContactWithTile", "HidePopup", "DisablePopUp");
+            Clips(animator, "HidePopup", "DisablePopUp");
+            // The stamp comes into contact with its tile halfway down, before the next stamp starts.
+            animator.AddClipEvent("Stamp", "OnStampCameIntoContactWithTile", ClipLength / 2);
             // The new card is in place within the second OnRewardShown waits before a bunny reward
             // leaves for the shop: the clip's later events are lost once the screen is disabled.
             animator.AddClipEvent("PlayRewardAnimation", "OnOldBingoCardHidden", ClipLength);

@@ -431,8 +431,8 @@ public class BunniesUIController : MonoBehaviour, IUIController
         // purchase separately.
         PlayerDataManager.Instance.Carrots -= pressedShopBunny.carrotPrice;
         AnalyticsManager.Instance.CarrotsSpent(pressedShopBunny.carrotPrice, "bunny");
-        AnalyticsManager.Instance.BunnyPurchased(pressedShopBunny.BunnyName);
         PlayerDataManager.Instance.SetBunnyOwnership(pressedShopBunny.bunnyId, true);
+        AnalyticsManager.Instance.BunnyPurchased(pressedShopBunny.BunnyName);
         pressedShopBunny.ShowState();
         pressedShopBunny.SelectBunny();
         UpdateCarrotsText();

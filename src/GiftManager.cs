@@ -83,9 +83,7 @@ public class GiftManager : MonoBehaviour
 		while (timeRemaining.TotalSeconds > 0)
 		{
 			timeRemaining = timeRemaining.Add(minusOneSecond);
-			// Only minutes and seconds are shown, so waits of an hour or more lose the hours: 3600
-			// s displays as 00:00 before the first tick.
-			timerText.text = timeRemaining.Minutes.ToString("d2") + ":" + timeRemaining.Seconds.ToString("d2");
+			timerText.text = (timeRemaining.TotalHours >= 1 ? ((int)timeRemaining.TotalHours).ToString("d2") + ":" : "") + timeRemaining.Minutes.ToString("d2") + ":" + timeRemaining.Seconds.ToString("d2");
 			yield return new WaitForSeconds(1);
 		}
 

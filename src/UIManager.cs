@@ -191,15 +191,20 @@ public class UIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// fromMenu: opened by a button (the game-over or main-menu bingo button), so leaving returns to
-    /// the main menu; false after a round's stamps, where leaving shows the game-over screen the
-    /// stamps held back.
+    /// showBackButton: opened by a bingo button, back is offered at once; false after a round's
+    /// stamps, where the back button waits for the stamps, the reward or the new card. Leaving
+    /// returns to the screen that opened bingo: the main menu, else the game-over screen.
     /// </summary>
-    public void ShowBingoUI(bool fromMenu)
+    public void ShowBingoUI(bool showBackButton)
     {
+        bingoUI.WasShownFromMainMenu = ReferenceEquals(ActiveUI, mainMenuUI);
         HideActiveUI(false, true);
-        bingoUI.WasShownFromMainMenu = fromMenu;
         bingoUI.Show();
+        bingoUI.HideBackButton(true);
+        if (showBackButton)
+        {
+            bingoUI.ShowBackButton();
+        }
     }
 
     /// <summary>

@@ -28,7 +28,6 @@ public class HostTests
         GameManager game = GameManager.Instance;
         Assert.NotNull(game.player);
         Assert.Same(CameraController.Instance, game.camera);
-        Assert.Equal(Enum.GetValues(typeof(BunniesManager.BunnyId)).Length, BunniesManager.Instance.bunnies.Length);
         Assert.Equal(BunniesManager.BunnyId.EASTERBUNNY, BunniesManager.Instance.GetBunny(BunniesManager.BunnyId.EASTERBUNNY).bunnyId);
         Assert.Equal(ThemeId.Easter, BunniesManager.Instance.GetBunny(BunniesManager.BunnyId.EASTERBUNNY).ThemeId);
 

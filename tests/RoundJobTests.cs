@@ -249,6 +249,26 @@ public class RoundJobTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void BingoFromTheGameOverReturnsToItAndTheNextRoundStartsOnTheFirstMountain()
+    {
+        // On the card's cooldown, so the round stamps nothing.
+        OnMountain(1, () => PlayerDataManager.Instance.LastTimeBingoCardWasCompleted = DateTime.Now);
+        HitTheSlope();
+        InGame.OnCancelContinue();
+        Engine.RunSeconds(1f);
+        UIManager.Instance.gameOverUI.OnBingoButtonClicked();
+        Engine.RunSeconds(1f);
+        TestGame.Press(KeyCode.Escape);
+        Assert.Same(UIManager.Instance.gameOverUI, UIManager.Instance.ActiveUI);
+
+        TestGame.Press(KeyCode.Escape);
+        GameManager.Instance.Play(false);
+        Engine.RunSeconds(3f);
+        Assert.Equal(0, WorldManager.Instance.CurrentMountainInPlay.Index);
+        Assert.Empty(Engine.Errors);
+    }
+
     /// <summary>A head start to the mountain of this index; past the first, deaths offer a continue.</summary>
     private static PlayerController OnMountain(int index, Action before = null)
     {

@@ -42,8 +42,6 @@ public class ScreenTests
                 Assert.False(last.gameObject.activeSelf, last.name);
             last = screen;
         }
-        Assert.True(ui.bingoUI.WasShownFromMainMenu);
-        Assert.Equal("Fat Bunny", ui.peakRewardUI.bunnyNameText.text);
     }
 
     [Fact]

@@ -65,6 +65,33 @@ public class ShopJobTests
     }
 
     [Fact]
+    public void BackWaitsForTheStampsAndACarrotCardPaysDrawsANewCardAndCoolsDown()
+    {
+        BingoCard card = null;
+        TestBunny.StartRound(() =>
+        {
+            card = Card();
+            foreach (int i in new[] { 0, 4, 8 })
+                card.Tiles[i] = FatOwned();
+        });
+        // A draw whose reward is carrots.
+        UnityEngine.Random.InitState(3);
+        GameManager.Instance.OnGameOver();
+        int carrots = Data.Carrots;
+        Engine.RunSeconds(1.5f);
+        TestGame.Press(KeyCode.Escape);
+        Assert.Same(UI.bingoUI, UI.ActiveUI);
+
+        Engine.RunSeconds(6f);
+        Assert.Equal(carrots + ((BingoCarrotReward)card.Reward).Value, Data.Carrots);
+        Assert.NotSame(card, Card());
+        Assert.True(DateTime.Now - Data.LastTimeBingoCardWasCompleted < TimeSpan.FromMinutes(1));
+        TestGame.Press(KeyCode.Escape);
+        Assert.Same(UI.gameOverUI, UI.ActiveUI);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void OnItsCooldownTheCardIsNotCheckedAndShowsTheCountdown()
     {
         TestBunny.StartRound(() =>
@@ -85,7 +112,7 @@ public class ShopJobTests
         Assert.NotEqual(before, countdown.text);
         Assert.False(Card().Tiles[4].IsCompleted);
         TestGame.Press(KeyCode.Escape);
-        Assert.Same(UI.mainMenuUI, UI.ActiveUI);
+        Assert.Same(UI.gameOverUI, UI.ActiveUI);
         Assert.Empty(Engine.Errors);
     }
 
