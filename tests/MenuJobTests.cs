@@ -14,7 +14,7 @@ using Text = UnityEngine.UI.Text;
 /// <summary>
 /// The jobs of the start and the main menu, as the player reaches them from the built scenes.
 /// </summary>
-public class MenuJobTests
+public class MenuJobTests : GameTest
 {
     private static string folder;
     private static PlayerDataManager Data { get { return PlayerDataManager.Instance; } }
@@ -31,7 +31,6 @@ public class MenuJobTests
         var menu = Returning(d => d.Carrots = 30);
         Assert.Same(menu, Ui.ActiveUI);
         Assert.Equal("30", menu.carrotsText.text);
-        Assert.Empty(Engine.Errors);
     }
 
     [Theory]
@@ -40,19 +39,15 @@ public class MenuJobTests
     [InlineData("zh_TW.UTF-8", "扭蛋機", "100根紅蘿蔔！")]
     public void TheMainMenuSpeaksTheDevicesLanguage(string locale, string gachapon, string giftTitle)
     {
-        string previous = Environment.GetEnvironmentVariable("LC_ALL");
-        Environment.SetEnvironmentVariable("LC_ALL", locale);
-        try
+        TestGame.InLocale(locale, () =>
         {
             var menu = Returning();
             Assert.Equal(gachapon, menu.transform.Find("Gachapon").GetComponent<Text>().text);
             Assert.Equal(giftTitle, menu.giftPopup.transform.Find("GiftPopupTitle").GetComponent<Text>().text);
-            Assert.Empty(Engine.Errors);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("LC_ALL", previous);
-        }
+            Assert.NotNull(menu.transform.Find("TitleScreenLogo").GetComponent<UnityEngine.UI.Image>().sprite);
+            foreach (LocalizableElementId id in Enum.GetValues(typeof(LocalizableElementId)))
+                Assert.False(string.IsNullOrEmpty(LocalizationDictionary.Instance.GetLocalizedElement(id)), id.ToString());
+        });
     }
 
     [Fact]
@@ -69,7 +64,6 @@ public class MenuJobTests
         Assert.Same(Ui.inGameUI, Ui.ActiveUI);
         Assert.Equal(2, Data.RoundsPlayed);
         Assert.True(Playing(Music.GAMEMUSIC) && !Playing(Music.MENUMUSIC));
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -101,7 +95,6 @@ public class MenuJobTests
         Advertisement.SetNextResult(ShowResult.Finished);
         menu.OnWatchAdForTrajectory();
         Assert.True(Data.Carrots == 50 && Game.IsTrajectoryActivated);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -126,7 +119,6 @@ public class MenuJobTests
         Advertisement.SetNextResult(ShowResult.Finished);
         menu.OnWatchAdForHeadstart();
         Assert.Equal(1, WorldManager.Instance.CurrentMountainInPlay.Index);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -134,13 +126,14 @@ public class MenuJobTests
     {
         var menu = Returning();
         Assert.True(GiftManager.Instance.giftButton.interactable);
+        DateTime claimed = DateTime.Now;
         menu.OnGiftButtonClick(menu.giftPopup.gameObject);
         Advertisement.SetNextResult(ShowResult.Finished);
         menu.OnWatchAdForGift();
         menu.OnGiftConfirm();
         Assert.Equal(200, Data.Carrots);
         Assert.False(GiftManager.Instance.giftButton.interactable);
-        Assert.StartsWith("04:5", GiftManager.Instance.timerText.text);
+        TestGame.AssertCountdown(GiftManager.Instance.timerText.text, TimeSpan.FromMinutes(5), claimed);
 
         // The second box waits five minutes, also across a restart.
         foreach (int minutesAgo in new[] { 4, 5 })
@@ -150,7 +143,6 @@ public class MenuJobTests
             Restart(false);
             Assert.Equal(minutesAgo == 5, GiftManager.Instance.giftButton.interactable);
         }
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -168,7 +160,6 @@ public class MenuJobTests
         Assert.Equal(1, Count("GameAnalytics", "business 99 USD Bunny/bundle1"));
         TestGame.Press(KeyCode.Escape);
         Assert.False(menu.easterPromoButton.activeSelf);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -182,7 +173,6 @@ public class MenuJobTests
         Assert.True(menu.exitGamePopup.activeInHierarchy);
         Game.QuitGame();
         Assert.True(Engine.QuitRequested);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -194,7 +184,6 @@ public class MenuJobTests
             // CarrotsSpent to each service, and Firebase's spend_virtual_currency.
             Assert.Equal(development ? "" : "Unity Analytics,Firebase,Firebase,GameAnalytics",
                 string.Join(",", Engine.Records.Where(r => r.Text.Contains("100") && r.Text.Contains("rajectory")).Select(r => r.Channel)));
-            Assert.Empty(Engine.Errors);
         }
     }
 
@@ -214,7 +203,6 @@ public class MenuJobTests
         Ui.inGameUI.ToggleMusicMute();
         Game.OnGameOver();
         Assert.True(MusicManager.Instance.IsMuted);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -225,7 +213,6 @@ public class MenuJobTests
         Assert.Equal(BunnyId.FATBUNNY + 1, BunniesManager.Instance.SelectedBunnyId);
         TestGame.Press(KeyCode.C);
         Assert.Single(Directory.GetFiles(Path.Combine(folder, "Screenshots"), "Screenshot_*.png"));
-        Assert.Empty(Engine.Errors);
     }
 
     /// <summary>Restarts as a returning player with a round played and the saved data set.</summary>
@@ -236,6 +223,7 @@ public class MenuJobTests
         Data.RoundsPlayed = 1;
         saved?.Invoke(Data);
         Data.SaveData();
+        TestGame.SaveCard();
         Restart(development);
         return Ui.mainMenuUI;
     }

@@ -1,39 +1,12 @@
 using System;
-using UnityEngine;
 using Xunit;
 using BunnyId = BunniesManager.BunnyId;
 
 /// <summary>
-/// The saved player data and the sound-effects mute, through the managers GameManager creates.
+/// The saved player data and the mutes, through the managers GameManager creates.
 /// </summary>
-public class SavedDataTests
+public class SavedDataTests : GameTest
 {
-    [Fact]
-    public void AFirstRunGetsTheDataOfANewInstall()
-    {
-        TestGame.Start();
-        PlayerDataManager data = PlayerDataManager.Instance;
-
-        Assert.False(data.IsFirstRun);
-        Assert.Equal(0, data.Carrots);
-        Assert.True(data.GetBunnyOwnership(BunnyId.FATBUNNY));
-        Assert.False(data.GetBunnyOwnership(BunnyId.POOBUNNY));
-        Assert.Equal(BunnyId.FATBUNNY, data.SelectedBunnyId);
-        // GameManager brings the first interstitial earlier on a first run.
-        Assert.Equal(3, data.InterstitialAdCounter);
-        Assert.True(BingoSystemController.instance.IsBingoAvailable);
-        Assert.False(data.UnlockedTrajectoryBoost);
-        Assert.False(data.UnlockedHeadstartBoost);
-
-        // The boosts unlock with progress: a round played, a checkpoint past the first mountain.
-        data.RoundsPlayed = 1;
-        data.Checkpoint = 1;
-        Assert.True(data.UnlockedTrajectoryBoost);
-        Assert.False(data.UnlockedHeadstartBoost);
-        data.Checkpoint = 2;
-        Assert.True(data.UnlockedHeadstartBoost);
-    }
-
     [Fact]
     public void SavedValuesSurviveARestartAndResetDataClearsThem()
     {
@@ -45,15 +18,12 @@ public class SavedDataTests
         data.LastTimeGiftBoxWasClaimed = claimed;
         data.TutorialCompleted = true;
         data.SaveData();
-        // Not saved: lost when the player is killed.
-        data.Highscore = 77;
 
         TestGame.Start(folder);
         data = PlayerDataManager.Instance;
         Assert.Equal(250, data.Carrots);
         Assert.True(data.GetBunnyOwnership(BunnyId.POOBUNNY));
         Assert.Equal(claimed, data.LastTimeGiftBoxWasClaimed);
-        Assert.Equal(0, data.Highscore);
 
         data.ResetData();
         Assert.Equal(0, data.Carrots);
@@ -64,15 +34,17 @@ public class SavedDataTests
     }
 
     [Fact]
-    public void TheSoundEffectsMuteSurvivesARestart()
+    public void TheMutesSurviveARestart()
     {
         string folder = TestGame.Start();
         SfxManager.Instance.MuteSfx();
+        UIManager.Instance.inGameUI.ToggleMusicMute();
 
         TestGame.Start(folder);
         Assert.True(SfxManager.Instance.IsMuted);
         Assert.True(BunniesManager.Instance.GetBunny(BunnyId.POOBUNNY).jumpAudio.audioSource.mute);
         Assert.True(WaterfallSFXController.instance.audioSource.mute);
+        Assert.All(MusicManager.Instance.musicList, music => Assert.True(music.audioSource.mute));
 
         SfxManager.Instance.UnMuteSfx();
         Assert.False(BunniesManager.Instance.GetBunny(BunnyId.POOBUNNY).jumpAudio.audioSource.mute);

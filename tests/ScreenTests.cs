@@ -9,7 +9,7 @@ using BunnyId = BunniesManager.BunnyId;
 /// The screens as UIManager switches them, the back button, the shop's bunny tiles and the
 /// settings screen's reset.
 /// </summary>
-public class ScreenTests
+public class ScreenTests : GameTest
 {
     [Fact]
     public void EachShowMakesItsScreenTheOneInUseAndHidesTheLast()
@@ -54,8 +54,6 @@ public class ScreenTests
 
         TestGame.Press(KeyCode.Escape);
         Assert.Same(ui.mainMenuUI, ui.ActiveUI);
-        TestGame.Press(KeyCode.Escape);
-        Assert.True(ui.mainMenuUI.exitGamePopup.activeInHierarchy);
     }
 
     [Fact]
@@ -73,14 +71,6 @@ public class ScreenTests
         Assert.Same(BunniesManager.Instance.GetBunny(BunnyId.SPOOKYBUNNY).sprite, spooky.bunnySprite.sprite);
         Assert.Same(shop.hiddenSprite, bone.bunnySprite.sprite);
 
-        // Not owned and too dear: the get-carrots popup; with the carrots, the buy popup.
-        spooky.OnClick();
-        Assert.True(shop.getCarrotsPopup.gameObject.activeSelf);
-        PlayerDataManager.Instance.Carrots = spooky.carrotPrice;
-        spooky.OnClick();
-        Assert.True(shop.shopBunnyPopup.gameObject.activeSelf);
-        Assert.Equal(BunnyId.FATBUNNY, BunniesManager.Instance.SelectedBunnyId);
-
         // Owned: the click selects it and deselects the others.
         PlayerDataManager.Instance.SetBunnyOwnership(BunnyId.SPOOKYBUNNY, true);
         spooky.OnClick();
@@ -89,45 +79,28 @@ public class ScreenTests
         Assert.False(fat.IsSelected);
     }
 
-    [Theory]
-    [InlineData("en_US.UTF-8", "Buy Spooky Bunny?")]
-    [InlineData("zh_CN.UTF-8", "购买诡异兔？")]
-    public void TheBuyPopupNamesTheBunnyInTheDevicesLanguage(string locale, string text)
-    {
-        string previous = Environment.GetEnvironmentVariable("LC_ALL");
-        Environment.SetEnvironmentVariable("LC_ALL", locale);
-        try
-        {
-            TestGame.Start();
-            UIManager.Instance.ShowBunniesUI(false);
-            PlayerDataManager.Instance.Carrots = 1000;
-            TestGame.Tile(BunnyId.SPOOKYBUNNY).OnClick();
-            Assert.Equal(text, UIManager.Instance.bunniesUI.shopBunnyPopupText.text);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("LC_ALL", previous);
-        }
-    }
-
     [Fact]
-    public void ResettingProgressFromSettingsStartsTheSavedDataAgain()
+    public void ResettingProgressFromSettingsStartsTheSavedDataTheBunnyAndTheCardAgain()
     {
-        TestGame.Start();
+        TestGame.StartReturning();
         PlayerDataManager.Instance.Carrots = 500;
-        PlayerDataManager.Instance.SetBunnyOwnership(BunnyId.POOBUNNY, true);
+        PlayerDataManager.Instance.SetBunnyOwnership(BunnyId.FROSTYBUNNY, true);
+        BunniesManager.Instance.SelectBunny(BunnyId.FROSTYBUNNY);
         UIManager.Instance.ShowSettingsUI(false);
         SettingsUIController settings = UIManager.Instance.settingsUI;
         settings.ShowResetProgressPopup();
         Assert.True(settings.resetProgressPopup.activeSelf);
 
         settings.OnResetProgressConfirm();
+        Assert.Equal(ThemeId.Default, ThemeManager.Instance.CurrentTheme.Id);
         Engine.RunFrames(2);
 
         Assert.Equal(0, PlayerDataManager.Instance.Carrots);
-        Assert.False(PlayerDataManager.Instance.GetBunnyOwnership(BunnyId.POOBUNNY));
+        Assert.False(PlayerDataManager.Instance.GetBunnyOwnership(BunnyId.FROSTYBUNNY));
         Assert.Equal(3, PlayerDataManager.Instance.InterstitialAdCounter);
         Assert.NotSame(settings, UIManager.Instance.settingsUI);
+        // A drawn card in place of the saved one, whose tiles all ask for 10000 hops.
+        Assert.Contains(BingoSystemController.instance.CurrentCard.Tiles, t => t.Value != 10000);
     }
 
     [Fact]

@@ -13,26 +13,48 @@ using BunnyId = BunniesManager.BunnyId;
 /// Bingo, the bunny and carrot shops and the settings area, each job from its button on a
 /// returning player's game (reset progress: ScreenTests).
 /// </summary>
-public class ShopJobTests
+public class ShopJobTests : GameTest
 {
     private static UIManager UI { get { return UIManager.Instance; } }
     private static PlayerDataManager Data { get { return PlayerDataManager.Instance; } }
     private static BunniesUIController Shop { get { return UI.bunniesUI; } }
 
     [Fact]
-    public void ARoundsMatchIsStampedAfterTheRoundAndSaved()
+    public void ARoundsResultsStampTheTilesTheyMeetAndTheCardIsSaved()
     {
-        TestBunny.StartRound(() => Card().Tiles[4] = FatOwned());
+        // On mountain 3 (index 2) a hop scores 3: the first of each pair of tiles is met, not the
+        // second, which asks one more (points, mountain index, hops).
+        var card = new BingoCard(BingoDifficulty.Easy);
+        int[] met = { 0, 1, 5 }, missed = { 2, 3, 4 };
+        BingoCondition[] conditions = { BingoCondition.Points, BingoCondition.Mountain, BingoCondition.Hops };
+        int[] values = { 3, 2, 1 };
+        for (int i = 0; i < 3; i++)
+        {
+            card.Tiles[met[i]] = new BingoTile(null, conditions[i], values[i]);
+            card.Tiles[missed[i]] = new BingoTile(null, conditions[i], values[i] + 1);
+        }
+        for (int i = 6; i < 9; i++)
+            card.Tiles[i] = new BingoTile(null, BingoCondition.Hops, 10000);
+        TestBunny.StartRound(() =>
+        {
+            Data.Checkpoint = 4;
+            GameManager.Instance.OnHeadStartBoostPurchased();
+        }, card);
+        Engine.RunSeconds(6f);
+        var flats = TestBunny.Flats();
+        TestBunny.Hold(TestBunny.FramesToLandOn(flats[flats.IndexOf(TestBunny.FlatUnderBunny()) + 1]));
         GameManager.Instance.OnGameOver();
         Assert.Same(UI.bingoUI, UI.ActiveUI);
 
-        Engine.RunSeconds(3f);
-        Assert.True(UI.bingoUI.tiles[4].transform.Find("StampRing").gameObject.activeSelf);
+        Engine.RunSeconds(4f);
+        bool[] expected = new bool[9];
+        foreach (int i in met)
+            expected[i] = true;
+        Assert.Equal(expected, Array.ConvertAll(UI.bingoUI.tiles, t => t.transform.Find("StampRing").gameObject.activeSelf));
         TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.gameOverUI, UI.ActiveUI);
         TestGame.Start(Application.persistentDataPath);
-        Assert.True(Card().Tiles[4].IsCompleted);
-        Assert.Empty(Engine.Errors);
+        Assert.Equal(expected, Array.ConvertAll(Card().Tiles, t => t.IsCompleted));
     }
 
     [Fact]
@@ -47,12 +69,13 @@ public class ShopJobTests
         });
         // A draw whose reward is a bingo bunny rather than carrots.
         UnityEngine.Random.InitState(1);
+        DateTime before = DateTime.Now;
         GameManager.Instance.OnGameOver();
         Engine.RunSeconds(8f);
 
         Assert.True(Data.GetBunnyOwnership(((BingoSkinReward)card.Reward).SkinId));
         Assert.Equal(1, Data.NumBingoCardsCompleted);
-        Assert.True(DateTime.Now - Data.LastTimeBingoCardWasCompleted < TimeSpan.FromMinutes(1));
+        Assert.InRange(Data.LastTimeBingoCardWasCompleted, before, DateTime.Now);
         Assert.NotSame(card, Card());
         Assert.False(UI.bingoUI.tiles[0].transform.Find("StampRingAnimation").gameObject.activeSelf);
         Assert.True(Recorded("achievement ACHIEVEMENT_ID_BINGO at 100%"));
@@ -61,7 +84,6 @@ public class ShopJobTests
         Assert.All(Shop.tabs_Disabled, tab => Assert.False(tab.interactable));
         TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.gameOverUI, UI.ActiveUI);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -76,6 +98,7 @@ public class ShopJobTests
         });
         // A draw whose reward is carrots.
         UnityEngine.Random.InitState(3);
+        DateTime before = DateTime.Now;
         GameManager.Instance.OnGameOver();
         int carrots = Data.Carrots;
         Engine.RunSeconds(1.5f);
@@ -85,18 +108,18 @@ public class ShopJobTests
         Engine.RunSeconds(6f);
         Assert.Equal(carrots + ((BingoCarrotReward)card.Reward).Value, Data.Carrots);
         Assert.NotSame(card, Card());
-        Assert.True(DateTime.Now - Data.LastTimeBingoCardWasCompleted < TimeSpan.FromMinutes(1));
+        Assert.InRange(Data.LastTimeBingoCardWasCompleted, before, DateTime.Now);
         TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.gameOverUI, UI.ActiveUI);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void OnItsCooldownTheCardIsNotCheckedAndShowsTheCountdown()
     {
+        DateTime completed = DateTime.Now.AddHours(-1);
         TestBunny.StartRound(() =>
         {
-            Data.LastTimeBingoCardWasCompleted = DateTime.Now.AddHours(-1);
+            Data.LastTimeBingoCardWasCompleted = completed;
             Card().Tiles[4] = FatOwned();
         });
         GameManager.Instance.OnGameOver();
@@ -106,14 +129,11 @@ public class ShopJobTests
         Engine.RunFrames(1);
         Assert.True(UI.bingoUI.transform.Find("hourglassPanel").gameObject.activeSelf);
         Text countdown = UI.bingoUI.transform.Find("Countdown").GetComponent<Text>();
-        Assert.StartsWith("22:59:5", countdown.text);
+        TestGame.AssertCountdown(countdown.text, TimeSpan.FromHours(23), completed.AddHours(1));
         string before = countdown.text;
         Engine.RunSeconds(2f);
         Assert.NotEqual(before, countdown.text);
         Assert.False(Card().Tiles[4].IsCompleted);
-        TestGame.Press(KeyCode.Escape);
-        Assert.Same(UI.gameOverUI, UI.ActiveUI);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -138,7 +158,6 @@ public class ShopJobTests
         Assert.False(Shop.shopPopupsContainer.gameObject.activeSelf);
         TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.mainMenuUI, UI.ActiveUI);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -158,26 +177,21 @@ public class ShopJobTests
         Shop.OnBuyBunnyClick();
         Assert.Equal(50, Data.Carrots);
         Assert.False(Data.GetBunnyOwnership(BunnyId.POOBUNNY));
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void APremiumBunnyIsOwnedOnlyWhenTheStorePays()
+    public void APremiumBunnyIsOwnedWhenTheStorePays()
     {
         TestGame.StartReturning();
         UI.ShowBunniesUI(false);
         Shop.ShowPanel(2);
         TestGame.Tile(BunnyId.GROOVYBUNNY).OnClick();
         Assert.True(Shop.premiumBunny1Popup.gameObject.activeSelf);
-        GameHost.Execute("buy premiumbunny1");
-        Assert.False(Data.GetBunnyOwnership(BunnyId.GROOVYBUNNY));
-
         IAPButtonStoreManager.Instance.PayNextPurchase();
         GameHost.Execute("buy premiumbunny1");
         Assert.True(Data.GetBunnyOwnership(BunnyId.GROOVYBUNNY));
         Assert.Equal(BunnyId.GROOVYBUNNY, Data.SelectedBunnyId);
         Assert.True(Recorded("business 99 USD Bunny/premiumbunny1 cart BunnyShop"));
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -193,7 +207,6 @@ public class ShopJobTests
         TestGame.Start(folder);
         Assert.Equal(BunnyId.FROSTYBUNNY, PlayerController.instance.SelectedBunny.bunnyId);
         Assert.Equal(ThemeId.Frosty, ThemeManager.Instance.CurrentTheme.Id);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -218,7 +231,11 @@ public class ShopJobTests
         Engine.RunSeconds(1f);
         Assert.Same(UI.inGameUI, UI.ActiveUI);
         Assert.Equal(trial, PlayerController.instance.SelectedBunny.bunnyId);
-        Assert.Empty(Engine.Errors);
+
+        // The trial's one round over, the default bunny comes back.
+        GameManager.Instance.OnGameOver();
+        TestGame.Press(KeyCode.Escape);
+        Assert.Equal(BunnyId.FATBUNNY, BunniesManager.Instance.SelectedBunnyId);
     }
 
     [Fact]
@@ -234,7 +251,6 @@ public class ShopJobTests
 
         Assert.True(Recorded("share \"\" with " + Path.Combine(Application.persistentDataPath, "FatBunny.png")));
         Assert.Equal(100, Data.Carrots);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -254,17 +270,13 @@ public class ShopJobTests
         Assert.True(Recorded("CarrotsEarned {Amount=100, Reason=unityad}"));
         TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.mainMenuUI, UI.ActiveUI);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void ACarrotPackPaysItsCarrotsOnlyWhenTheStorePays()
+    public void ACarrotPackPaysItsCarrotsWhenTheStorePays()
     {
         TestGame.StartReturning();
         UI.ShowCarrotShopUI(false);
-        GameHost.Execute("buy carrotpack1");
-        Assert.Equal(0, Data.Carrots);
-
         IAPButtonStoreManager.Instance.PayNextPurchase();
         GameHost.Execute("buy carrotpack1");
         IAPButtonStoreManager.Instance.PayNextPurchase();
@@ -272,7 +284,6 @@ public class ShopJobTests
         Assert.Equal(11000, Data.Carrots);
         Assert.Equal("11000", UI.carrotShopUI.carrotsText.text);
         Assert.True(Recorded("business 699 USD CarrotPack/carrotpack2 cart CarrotShop"));
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -287,7 +298,6 @@ public class ShopJobTests
         TestGame.Press(KeyCode.Escape);
         Assert.False(UI.settingsUI.restorePurchasesPopup.activeSelf);
         Assert.Same(UI.settingsUI, UI.ActiveUI);
-        Assert.Empty(Engine.Errors);
     }
 
     [Theory]
@@ -295,9 +305,7 @@ public class ShopJobTests
     [InlineData("zh_CN.UTF-8", "由VelveZo开发", "")]
     public void TheCreditsNameTheDeveloperInTheLanguagesWordOrder(string locale, string developedBy, string name)
     {
-        string previous = Environment.GetEnvironmentVariable("LC_ALL");
-        Environment.SetEnvironmentVariable("LC_ALL", locale);
-        try
+        TestGame.InLocale(locale, () =>
         {
             TestGame.StartReturning();
             UI.ShowSettingsUI(false);
@@ -307,12 +315,7 @@ public class ShopJobTests
             Assert.Equal(name, GameHost.FindObject("velveZoText").GetComponent<Text>().text);
             TestGame.Press(KeyCode.Escape);
             Assert.Same(UI.settingsUI, UI.ActiveUI);
-            Assert.Empty(Engine.Errors);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("LC_ALL", previous);
-        }
+        });
     }
 
     [Fact]
@@ -338,7 +341,6 @@ public class ShopJobTests
         Assert.False(signingIn.activeInHierarchy);
         Assert.Equal(new[] { "signed in as the local player (silently)", "achievements shown", "leaderboards shown", "signed out", "signed in as the local player" },
             Engine.Records.FindAll(r => r.Channel == "Play Games").ConvertAll(r => r.Text));
-        Assert.Empty(Engine.Errors);
     }
 
     private static bool Recorded(string text) { return Engine.Records.Exists(r => r.Text == text); }

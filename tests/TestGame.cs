@@ -1,25 +1,83 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Host;
 using UnityStandIn;
+using Xunit;
+
+/// <summary>
+/// A test that plays the game: at its end the engine has caught no exception, and the data
+/// folders it made are gone.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    public void Dispose()
+    {
+        if (Directory.Exists(TestGame.DataRoot))
+            Directory.Delete(TestGame.DataRoot, true);
+        Assert.Empty(Engine.Errors);
+    }
+}
 
 /// <summary>
 /// Starts the game as the host does: the loading screen, then the game scene, a few frames in.
 /// </summary>
 public static class TestGame
 {
+    public static readonly string DataRoot = Path.Combine(Path.GetTempPath(), "bunny-tests");
+
     public static string NewDataFolder()
     {
-        return Path.Combine(Path.GetTempPath(), "bunny-tests", Guid.NewGuid().ToString("N"));
+        return Path.Combine(DataRoot, Guid.NewGuid().ToString("N"));
     }
 
-    /// <summary>Starts a returning player (the tutorial done) on the main menu; returns the data folder.</summary>
-    public static string StartReturning()
+    /// <summary>Starts a returning player (the tutorial done) on the main menu, with a saved card,
+    /// by default one that no test's round meets; returns the data folder.</summary>
+    public static string StartReturning(BingoCard card = null)
     {
         string folder = Start();
         PlayerDataManager.Instance.TutorialCompleted = true;
         PlayerDataManager.Instance.SaveData();
+        SaveCard(card);
         return Start(folder);
+    }
+
+    /// <summary>Saves a bingo card in the data folder, as a returning player has one, for the next start.</summary>
+    public static void SaveCard(BingoCard card = null)
+    {
+        if (card == null)
+        {
+            card = new BingoCard(BingoDifficulty.Easy);
+            for (int i = 0; i < card.Tiles.Length; i++)
+                card.Tiles[i] = new BingoTile(null, BingoCondition.Hops, 10000);
+        }
+        using (FileStream file = File.Create(UnityEngine.Application.persistentDataPath + "/bingo.txt"))
+            new BinaryFormatter().Serialize(file, card);
+    }
+
+    /// <summary>Runs a test with the device language set to a locale, as the language extractor reads it.</summary>
+    public static void InLocale(string locale, Action test)
+    {
+        string previous = Environment.GetEnvironmentVariable("LC_ALL");
+        Environment.SetEnvironmentVariable("LC_ALL", locale);
+        try
+        {
+            test();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("LC_ALL", previous);
+        }
+    }
+
+    /// <summary>A countdown's text (mm:ss or hh:mm:ss) shows at most the wait, and no less than the
+    /// wait less the time since it began, however fast this machine runs.</summary>
+    public static void AssertCountdown(string text, TimeSpan wait, DateTime began)
+    {
+        int seconds = 0;
+        foreach (string part in text.Split(':'))
+            seconds = seconds * 60 + int.Parse(part);
+        Assert.InRange(seconds, (wait - (DateTime.Now - began)).TotalSeconds - 2, wait.TotalSeconds);
     }
 
     /// <summary>Presses a key (Escape is the back button) and lets its effects play out.</summary>
@@ -53,9 +111,9 @@ public static class TestBunny
     public const int Seed = 7;
 
     /// <summary>Starts a round for a returning player; before is what the main menu does first.</summary>
-    public static PlayerController StartRound(System.Action before = null)
+    public static PlayerController StartRound(System.Action before = null, BingoCard card = null)
     {
-        TestGame.StartReturning();
+        TestGame.StartReturning(card);
         // A world of known shape: GameManager seeds Random with the clock before it builds one.
         UnityEngine.Random.InitState(Seed);
         GameManager.Instance.InitializeWorld();
