@@ -296,7 +296,7 @@ public class PlayerController : MonoBehaviour
 
         if (state == BunnyState.JUMPING && transform.position.y < TerrainIllustrator.Instance.CAMERA_BOTTOM_LIMIT)
         {
-            // Fell past the bottom of the world: into the water.
+            // Fell past the bottom of the world, which lies below every flat: into the water.
             Drown();
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -21,10 +22,10 @@ public class TerrainIllustrator : MonoBehaviour
     public GameObject terrainContainer;
 
     /// <summary>
-    /// The lowest point the terrain and the camera reach, below the lowest dirt the landforms plant
-    /// (about -31).
+    /// The lowest point the terrain and the camera reach: below the lowest dirt the landforms plant
+    /// (about -31), and sinking with every landform illustrated lower, as the world drifts down.
     /// </summary>
-    public readonly float CAMERA_BOTTOM_LIMIT = -32f;
+    public float CAMERA_BOTTOM_LIMIT = -32f;
     #endregion
 
     #region Private variables
@@ -95,6 +96,9 @@ public class TerrainIllustrator : MonoBehaviour
     /// </summary>
     public void IllustrateLandform(Landform landform, float[] terrainPointsX, float[] terrainPointsY, float peakPlatformHeight, bool synchronous)
     {
+        // The limit sinks to the base layer's top under the outline's lowest point, so every layer
+        // is drawn to its full depth and the base runs down to it.
+        CAMERA_BOTTOM_LIMIT = Mathf.Min(CAMERA_BOTTOM_LIMIT, terrainPointsY.Min() - LAYER_DEPTHS[NUMBER_OF_LAYERS - 1]);
         List<List<Mesh>> meshes = new List<List<Mesh>>();
         for (int layer = 0; layer < NUMBER_OF_LAYERS; layer++)
         {
@@ -124,9 +128,8 @@ public class TerrainIllustrator : MonoBehaviour
 
         for (int i = 0; i < numberOfPoints; i++)
         {
-            // Nothing goes below the bottom limit, where a low outline's deeper layers end early.
-            float top = Mathf.Max(terrainPointsY[i] - LAYER_DEPTHS[layer], CAMERA_BOTTOM_LIMIT);
-            float bottom = layer == NUMBER_OF_LAYERS - 1 ? CAMERA_BOTTOM_LIMIT : Mathf.Max(terrainPointsY[i] - LAYER_DEPTHS[layer + 1], CAMERA_BOTTOM_LIMIT);
+            float top = terrainPointsY[i] - LAYER_DEPTHS[layer];
+            float bottom = layer == NUMBER_OF_LAYERS - 1 ? CAMERA_BOTTOM_LIMIT : terrainPointsY[i] - LAYER_DEPTHS[layer + 1];
             vertices[i * 2] = new Vector3(terrainPointsX[i], top, 0f);
             vertices[i * 2 + 1] = new Vector3(terrainPointsX[i], bottom, 0f);
             colors[i * 2] = layerColors[layer];

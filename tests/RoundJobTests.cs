@@ -249,6 +249,24 @@ public class RoundJobTests
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void TheBunnyLandsOnFlatsAsLowAsTheWorldSinks()
+    {
+        // Seeded 102, mountain 11 falls from its peak to a tail flat at -34.7.
+        PlayerController bunny = TestBunny.StartRound(() =>
+        {
+            UnityEngine.Random.InitState(102);
+            GameManager.Instance.InitializeWorld();
+            PlayerDataManager.Instance.Checkpoint = 23;
+            GameManager.Instance.OnHeadStartBoostPurchased();
+        });
+        Engine.RunSeconds(20f);
+        while (bunny.transform.position.y > -32f && !bunny.Lost)
+            HopOn();
+        Assert.Equal(PlayerController.BunnyState.IDLE, bunny.State);
+        Assert.Empty(Engine.Errors);
+    }
+
     /// <summary>A head start to the mountain of this index; past the first, deaths offer a continue.</summary>
     private static PlayerController OnMountain(int index, Action before = null)
     {
