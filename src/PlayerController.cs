@@ -442,7 +442,12 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            CameraController.Instance.PanToPlatform(platform, transform.position);
+            // A peak skin claimed on the way or here holds the controls while its reward has the
+            // camera; a pan now would undo the reward's zoom.
+            if (isControllable)
+            {
+                CameraController.Instance.PanToPlatform(platform, transform.position);
+            }
             if (GameManager.Instance.IsTutorialActive)
             {
                 // Landing on the first mountain ends the tutorial.
