@@ -450,8 +450,9 @@ public class PlayerController : MonoBehaviour
             }
             if (GameManager.Instance.IsTutorialActive)
             {
-                // Landing on the first mountain ends the tutorial.
+                // Landing on the first mountain ends the tutorial, and its free trajectory line.
                 GameManager.Instance.OnTutorialEnded();
+                SetTrajectoryLineOfSight(GameManager.Instance.IsTrajectoryActivated);
             }
         }
     }

@@ -152,4 +152,23 @@ public class RoundTests
         // The cliff and the hill score nothing; the first mountain after them one per hop.
         Assert.Equal(1, PlayerController.instance.Score);
     }
+
+    [Fact]
+    public void TheTutorialsFreeTrajectoryLineEndsWithIt()
+    {
+        TestGame.Start();
+        UnityEngine.Random.InitState(TestBunny.Seed);
+        GameManager.Instance.InitializeWorld();
+        UIManager.Instance.howToPlayUI.OnOkClick();
+        Engine.RunSeconds(3f);
+        foreach (int landform in new[] { 1, 2 })
+            TestBunny.Hold(TestBunny.FramesToLandOn(WorldManager.Instance.Landforms[landform].StartingPlatform));
+
+        // Squashing on the first mountain, with no trajectory boost bought.
+        Engine.PointerDown(Host.GameHost.Find<JumpButtonController>(true).gameObject);
+        Engine.RunFrames(5);
+        Assert.Equal(PlayerController.BunnyState.SQUASHING, PlayerController.instance.State);
+        Assert.False(PlayerController.instance.trajectoryLine.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
 }
