@@ -33,8 +33,9 @@ public class PlayerController : MonoBehaviour
 
     /// <summary>
     /// The jump's strength is BASE_JUMP_VELOCITY times 1 + CHARGE_RATE per second held, up to
-    /// MAX_JUMP_MULTIPLIER after a second. About a third of a second reaches the next flat up a
-    /// mountain, and longer holds skip flats.
+    /// MAX_JUMP_MULTIPLIER after a second. About half a second (a third over a low step) reaches
+    /// the next flat up a mountain, about a third of a second the next flat down; longer holds
+    /// skip flats.
     /// </summary>
     public const float CHARGE_RATE = 4f;
     public const float MAX_JUMP_MULTIPLIER = 5f;
