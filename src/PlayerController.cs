@@ -33,8 +33,9 @@ public class PlayerController : MonoBehaviour
 
     /// <summary>
     /// The jump's strength is BASE_JUMP_VELOCITY times 1 + CHARGE_RATE per second held, up to
-    /// MAX_JUMP_MULTIPLIER after a second. About a third of a second reaches the next flat up a
-    /// mountain, and longer holds skip flats.
+    /// MAX_JUMP_MULTIPLIER after a second. About half a second (a third over a low step) reaches
+    /// the next flat up a mountain, about a third of a second the next flat down; longer holds
+    /// skip flats.
     /// </summary>
     public const float CHARGE_RATE = 4f;
     public const float MAX_JUMP_MULTIPLIER = 5f;
@@ -296,7 +297,7 @@ public class PlayerController : MonoBehaviour
 
         if (state == BunnyState.JUMPING && transform.position.y < TerrainIllustrator.Instance.CAMERA_BOTTOM_LIMIT)
         {
-            // Fell past the bottom of the world: into the water.
+            // Fell past the bottom of the world, which lies below every flat: into the water.
             Drown();
         }
     }
@@ -442,11 +443,17 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            CameraController.Instance.PanToPlatform(platform, transform.position);
+            // A peak skin claimed on the way or here holds the controls while its reward has the
+            // camera; a pan now would undo the reward's zoom.
+            if (isControllable)
+            {
+                CameraController.Instance.PanToPlatform(platform, transform.position);
+            }
             if (GameManager.Instance.IsTutorialActive)
             {
-                // Landing on the first mountain ends the tutorial.
+                // Landing on the first mountain ends the tutorial, and its free trajectory line.
                 GameManager.Instance.OnTutorialEnded();
+                SetTrajectoryLineOfSight(GameManager.Instance.IsTrajectoryActivated);
             }
         }
     }
