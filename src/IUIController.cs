@@ -1,6 +1,6 @@
 /// <summary>
 /// A screen of the UI. UIManager keeps the one in use as ActiveUI and hands it the device's back
-/// button; EnableInput and DisableInput block touches while the screen animates.
+/// button; DisableInput blocks touches while the screen animates.
 /// </summary>
 public interface IUIController
 {
@@ -15,12 +15,5 @@ public interface IUIController
     /// </summary>
     void OnBackClick();
 
-    void EnableInput();
-
     void DisableInput();
-
-    /// <summary>
-    /// Deactivates the screen; hide animations end by calling it.
-    /// </summary>
-    void Disable();
 }

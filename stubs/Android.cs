@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         private static readonly Dictionary<string, Type> javaClasses = new Dictionary<string, Type>
         {
@@ -31,8 +31,6 @@ namespace UnityEngine
                 throw new Exception("java.lang.NoSuchMethodError: " + methodName);
             return (T)method.Invoke(instance, args);
         }
-
-        public void Dispose() { }
     }
 }
 

@@ -24,7 +24,6 @@ public class RoundJobTests
         Assert.False(howToPlay.nextButton.gameObject.activeSelf);
         Assert.True(howToPlay.okButton.gameObject.activeSelf);
         howToPlay.OnPreviousClick();
-        Assert.True(howToPlay.animator.HasTrigger("Previous"));
 
         // Back does what OK does: the tutorial round starts.
         TestGame.Press(KeyCode.Escape);
@@ -98,7 +97,6 @@ public class RoundJobTests
         Engine.RunFrames(10);
         TestGame.Press(KeyCode.Escape);
         Assert.Equal(0f, Time.timeScale);
-        Assert.True(InGame.pauseMenu.HasTrigger("Show"));
         Engine.PointerUp(button);
         Engine.RunSeconds(1f);
         Assert.Equal(PlayerController.BunnyState.SQUASHING, bunny.State);

@@ -67,9 +67,7 @@ namespace UnityEngine
             triggers.Remove(name);
             Engine.CancelClipEvents(this, name);
         }
-        public bool HasTrigger(string name) { return triggers.Contains(name); }
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
         public void StopPlayback() { }
     }
 
@@ -159,7 +157,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) { colors[name] = value; }
         public Color GetColor(string name) { return colors.TryGetValue(name, out Color c) ? c : Color.white; }
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { return floats.TryGetValue(name, out float f) ? f : 0f; }
 
         internal override Object CloneAsset() { return new Material(this); }
     }

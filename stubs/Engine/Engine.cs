@@ -26,7 +26,7 @@ namespace UnityStandIn
         private static readonly List<(Animator Animator, string Trigger, string Method, float Due, bool Unscaled, int Update)> clipEvents = new List<(Animator, string, string, float, bool, int)>();
         private static int animatorUpdates;
         private static readonly List<KeyCode> queuedKeys = new List<KeyCode>();
-        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
         private static int pendingScene = -1;
 
         internal static bool Loading;
@@ -110,7 +110,7 @@ namespace UnityStandIn
             foreach (GameObject root in roots.ToArray())
                 DestroyNow(root);
             roots.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear(); scenes.Clear();
-            clipEvents.Clear(); queuedKeys.Clear(); keysDown.Clear(); keysHeld.Clear(); keysUp.Clear();
+            clipEvents.Clear(); queuedKeys.Clear(); keysDown.Clear(); keysHeld.Clear();
             Errors.Clear(); Records.Clear();
             Collider2D.all.Clear(); Camera.all.Clear();
             pendingScene = -1; ActiveSceneIndex = -1; FrameCount = 0; fixedStepCount = 0;
@@ -131,13 +131,10 @@ namespace UnityStandIn
             FrameCount++;
             unscaledTime += FrameTime;
             time += FrameTime * timeScale;
-            keysUp.Clear();
-            keysUp.UnionWith(keysHeld);
             keysHeld.Clear();
             keysDown.Clear();
             keysDown.UnionWith(queuedKeys);
             keysHeld.UnionWith(queuedKeys);
-            keysUp.ExceptWith(keysHeld);
             queuedKeys.Clear();
 
             RunStarts();

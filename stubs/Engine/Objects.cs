@@ -351,9 +351,7 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public void SetSiblingIndex(int index)
         {
@@ -376,8 +374,6 @@ namespace UnityEngine
             Vector3 v = Quaternion.Inverse(localRotationField) * (inParent - localPositionField);
             return new Vector3(Divide(v.x, localScaleField.x), Divide(v.y, localScaleField.y), Divide(v.z, localScaleField.z));
         }
-
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
         /// <summary>Moves in the transform's own axes (Space.Self).</summary>
         public void Translate(Vector3 translation) { position += rotation * translation; }

@@ -28,11 +28,8 @@ namespace UnityEngine
     {
         /// <summary>Scaled frame time; inside FixedUpdate it is the fixed step, as in Unity.</summary>
         public static float deltaTime { get { return Engine.InFixedStep ? Engine.fixedDeltaTime : Engine.FrameTime * Engine.timeScale; } }
-        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
         public static float time { get { return Engine.InFixedStep ? Engine.fixedTime : Engine.time; } }
         public static float unscaledTime { get { return Engine.unscaledTime; } }
-        public static float realtimeSinceStartup { get { return Engine.unscaledTime; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
 
         public static float fixedDeltaTime { get { return Engine.fixedDeltaTime; } set { Engine.fixedDeltaTime = value; } }
 
@@ -156,6 +153,5 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) { return Engine.keysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return Engine.keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return Engine.keysUp.Contains(key); }
     }
 }
