@@ -120,9 +120,16 @@ namespace Host
         private static float Seconds(string arg) { return float.Parse(arg ?? "1", CultureInfo.InvariantCulture); }
 
         #region Commands
-        /// <summary>A button's OnClick as the scene wires it: a public method of the active component of that type.</summary>
+        /// <summary>A button's OnClick as the scene wires it: a public method of the active component of that type.
+        /// Only a button the scene holds is pressed, while it is on screen and enabled.</summary>
         private static void Click(string target, string arg)
         {
+            string click = target + (arg == null ? "" : " " + arg);
+            if (!Scenes.Buttons.Exists(b => b.Click == click))
+                throw new InvalidOperationException("refused: no button of the scene does that");
+            if (!Scenes.Buttons.Exists(b => b.Click == click && b.Holder != null && b.Holder.activeInHierarchy
+                && (b.Holder.GetComponent<Button>()?.interactable ?? true) && !(b.Cover != null && b.Cover.activeInHierarchy)))
+                throw new InvalidOperationException("refused: its button is not on screen or not enabled");
             // Object:Type.Method picks one of several buttons of a type, such as a shop tile.
             int colon = target.IndexOf(':');
             string objectName = colon < 0 ? null : target.Substring(0, colon);

@@ -14,8 +14,14 @@ namespace Host
 {
     public static partial class Scenes
     {
+        /// <summary>The scene's buttons: the click each one's OnClick makes (Type.Method and its
+        /// argument, as the host's click names them), the object that holds it, and the disabled
+        /// button the game may show over it.</summary>
+        public static readonly List<(string Click, GameObject Holder, GameObject Cover)> Buttons = new List<(string, GameObject, GameObject)>();
+
         private static void BuildUi(Bunny[] bunnies)
         {
+            Buttons.Clear();
             var manager = Obj("UIManager", null, typeof(UIManager)).GetComponent<UIManager>();
             Transform canvas = Ui("Canvas", null).transform;
 
@@ -23,14 +29,26 @@ namespace Host
             manager.inGameUI = BuildInGame(canvas);
             manager.bunniesUI = BuildBunniesUi(canvas, bunnies);
             manager.carrotShopUI = Screen<CarrotShopUIController>(canvas, "CarrotShopUI", LocalizableElementId.CarrotStore, LocalizableElementId.WatchAd);
+            GameObject noCarrotsAd = Part<GameObject>(manager.carrotShopUI, "videoAdDisabledButton", "WatchAdButtonDisabled");
+            noCarrotsAd.SetActive(false);
+            OnClick("CarrotShopUIController.OnWatchVideoAdClick", manager.carrotShopUI.transform, "WatchAdButton", noCarrotsAd);
             manager.googlePlayGamesUI = Screen<GooglePlayGamesUIController>(canvas, "GooglePlayGamesUI", LocalizableElementId.SignOut);
             // "Signing in..." sits on the panel Show turns on while the sign-in is under way.
             Label(Part<RectTransform>(manager.googlePlayGamesUI, "signingInUI", "SigningInUI"), "SigningIn", LocalizableElementId.SigningIn);
+            OnClick("GooglePlayGamesUIController.OnAchievementsClick", manager.googlePlayGamesUI.transform, "AchievementsButton");
+            OnClick("GooglePlayGamesUIController.OnLeaderboardsClick", manager.googlePlayGamesUI.transform, "LeaderboardsButton");
+            OnClick("GooglePlayGamesUIController.OnSignOutClick", manager.googlePlayGamesUI.transform, "SignOutButton");
             manager.settingsUI = Screen<SettingsUIController>(canvas, "SettingsUI", LocalizableElementId.RestorePurchases, LocalizableElementId.ResetProgress, LocalizableElementId.Credits);
             Label(Part<GameObject>(manager.settingsUI, "restorePurchasesPopup", "RestorePurchasesPopup").transform, "RestoreSuccessful", LocalizableElementId.RestoreSuccessful);
             GameObject areYouSure = Part<GameObject>(manager.settingsUI, "resetProgressPopup", "ResetProgressPopup");
             Label(areYouSure.transform, "AreYouSure", LocalizableElementId.AreYouSure);
             Label(areYouSure.transform, "DeleteEverything", LocalizableElementId.DeleteEverything);
+            OnClick("SettingsUIController.OnResetProgressConfirm", areYouSure.transform, "ConfirmButton");
+            Transform settings = manager.settingsUI.transform;
+            OnClick("GameManager.OnRestorePurchases", settings, "RestorePurchasesButton");
+            OnClick("UIManager.ShowCreditsUI false", settings, "CreditsButton");
+            OnClick("UIManager.ShowGooglePlayGamesUI false", settings, "GooglePlayGamesButton");
+            OnClick("SettingsUIController.ShowResetProgressPopup", settings, "ResetProgressButton");
             manager.tutorialUI = BuildTutorial(canvas);
 
             GameOverUIController gameOver = manager.gameOverUI = Screen<GameOverUIController>(canvas, "GameOverUI", LocalizableElementId.GameOver, LocalizableElementId.HighScore);
@@ -38,14 +56,24 @@ namespace Host
             Part<Text>(gameOver, "scoreText", "Score");
             Part<Text>(gameOver, "carrotsText", "Carrots");
             Part<Text>(gameOver, "highscoreText", "Highscore");
+            GameObject doubleCarrots = Part<GameObject>(gameOver, "videoAdPanel", "VideoAdPanel");
+            OnClick("GameOverUIController.OnWatchAdForDoubleCarrots", Part<GameObject>(gameOver, "videoAdButton", "WatchAdButton", doubleCarrots.transform));
+            OnClick("GameOverUIController.OnBingoButtonClicked", gameOver.transform, "BingoButton");
 
             manager.bingoUI = BuildBingo(canvas, bunnies);
-            manager.howToPlayUI = Screen<HowToPlayUIController>(canvas, "HowToPlayUI", LocalizableElementId.HowToPlay, LocalizableElementId.Next, LocalizableElementId.OK);
+            HowToPlayUIController howToPlay = manager.howToPlayUI = Screen<HowToPlayUIController>(canvas, "HowToPlayUI", LocalizableElementId.HowToPlay, LocalizableElementId.Next, LocalizableElementId.OK);
+            OnClick("HowToPlayUIController.OnNextClick", Part<RectTransform>(howToPlay, "nextButton", "NextButton").gameObject);
+            OnClick("HowToPlayUIController.OnPreviousClick", howToPlay.transform, "PreviousButton");
+            OnClick("HowToPlayUIController.OnOkClick", Part<RectTransform>(howToPlay, "okButton", "OKButton").gameObject);
             PeakRewardUIController peak = manager.peakRewardUI = Screen<PeakRewardUIController>(canvas, "PeakRewardUI", LocalizableElementId.CongratsYouGot);
             // The share button arms once the show clip ends; all of it plays in unscaled time,
             // while the reward close-up slows the game down.
             Clips(peak.GetComponent<Animator>(), "Show", "ShowShareButton", "HideSharePopup", "OnSharePopupHidden");
             Part<Text>(peak, "bunnyNameText", "BunnyName");
+            OnClick("PeakRewardUIController.OnShareButtonClick", Part<Button>(peak, "shareButton", "ShareButton").gameObject);
+            GameObject screenshotPopup = Part<GameObject>(peak, "screenshotPopup", "ScreenshotPopup");
+            screenshotPopup.SetActive(false);
+            OnClick("PeakRewardUIController.HideSharePopup", screenshotPopup.transform, "CloseButton");
             manager.creditsUI = Screen<CreditsUIController>(canvas, "CreditsUI", LocalizableElementId.Credits, LocalizableElementId.Programming, LocalizableElementId.Art, LocalizableElementId.Audio, LocalizableElementId.ThanksTo);
 
             Ui("MountainSignText", canvas, typeof(Text), typeof(MountainSignUIController));
@@ -79,6 +107,19 @@ namespace Host
             return go;
         }
 
+        /// <summary>A button the scene holds: the object, and the click its OnClick makes.</summary>
+        private static GameObject OnClick(string click, GameObject holder, GameObject cover = null)
+        {
+            Buttons.Add((click, holder, cover));
+            return holder;
+        }
+
+        /// <summary>A new button in a screen, popup or panel.</summary>
+        private static GameObject OnClick(string click, Transform parent, string name, GameObject cover = null)
+        {
+            return OnClick(click, Ui(name, parent, typeof(Button)), cover);
+        }
+
         private static RectTransform[] Popups(Component screen, Transform container, params string[] fieldThenName)
         {
             var popups = new List<RectTransform>();
@@ -95,8 +136,8 @@ namespace Host
         {
             var menu = Screen<MainMenuUIController>(canvas, "MainMenuUI", LocalizableElementId.Gachapon);
             // The boost buttons show once unlocked.
-            Label(Part<GameObject>(menu, "trajectoryBoost", "TrajectoryBoost").transform, "Trajectory", LocalizableElementId.Trajectory);
-            Label(Part<GameObject>(menu, "headstartBoost", "HeadstartBoost").transform, "HeadStart", LocalizableElementId.HeadStart);
+            Label(OnClick("MainMenuUIController.ShowPopup TrajectoryPopup", Part<GameObject>(menu, "trajectoryBoost", "TrajectoryBoost")).transform, "Trajectory", LocalizableElementId.Trajectory);
+            Label(OnClick("MainMenuUIController.ShowPopup HeadstartPopup", Part<GameObject>(menu, "headstartBoost", "HeadstartBoost")).transform, "HeadStart", LocalizableElementId.HeadStart);
             Clips(menu.GetComponent<Animator>(), "ShowSlide", "EnableInput", "HideSlide", "Disable");
             Label(menu.transform, "TitleScreenLogo", LocalizableElementId.TitleScreenLogo, LocalizableElementType.Image, true);
             Part<Text>(menu, "carrotsText", "Carrots");
@@ -115,9 +156,24 @@ namespace Host
             Label(menu.powerupAlreadyActivatedPopup, "PowerUpAlreadyActivated", LocalizableElementId.PowerUpAlreadyActivated);
             Part<Text>(menu, "giftPopupTitle", "GiftPopupTitle", menu.giftPopup.transform);
 
+            // The menu's buttons and its popups'.
+            OnClick("GameManager.Play false", menu.transform, "PlayButton");
+            OnClick("UIManager.ShowBunniesUI false", menu.transform, "BunniesButton");
+            OnClick("MainMenuUIController.OnGachaponClick", menu.transform, "GachaponButton");
+            OnClick("UIManager.ShowBingoUI true", menu.transform, "BingoButton");
+            OnClick("UIManager.ShowSettingsUI false", menu.transform, "SettingsButton");
+            OnClick("MainMenuUIController.ShowPopup EasterPopup", Part<GameObject>(menu, "easterPromoButton", "EasterPromoButton"));
+            OnClick("MainMenuUIController.OnBuyTrajectoryWithCarrots", menu.trajectoryPopup.transform, "BuyButton");
+            OnClick("MainMenuUIController.OnWatchAdForTrajectory", Part<GameObject>(menu.trajectoryPopup, "videoAdButton", "WatchAdButton"));
+            OnClick("MainMenuUIController.OnBuyHeadstartWithCarrots", menu.headstartPopup.transform, "BuyButton");
+            OnClick("MainMenuUIController.OnWatchAdForHeadstart", Part<GameObject>(menu.headstartPopup, "videoAdButton", "WatchAdButton"));
+            OnClick("MainMenuUIController.OnGiftConfirm", menu.giftPopup.transform, "ConfirmButton");
+            OnClick("MainMenuUIController.OnWatchAdForGift", Part<GameObject>(menu.giftPopup, "videoAdButton", "WatchAdButton"));
+            OnClick("GameManager.QuitGame", menu.exitGamePopup.transform, "QuitButton");
+
             // The gift box button and its timer sit on the main menu; GiftManager drives them.
             GiftManager gift = GameObject.Find("GiftManager").GetComponent<GiftManager>();
-            Part<Button>(gift, "giftButton", "GiftButton", menu.transform);
+            OnClick("MainMenuUIController.OnGiftButtonClick GiftPopup", Part<Button>(gift, "giftButton", "GiftButton", menu.transform).gameObject);
             Part<Animator>(gift, "readyIcon", "GiftReadyIcon", gift.giftButton.transform);
             Part<GameObject>(gift, "disabledIcon", "GiftDisabledIcon", gift.giftButton.transform);
             Part<GameObject>(gift, "timer", "GiftTimer", gift.giftButton.transform);
@@ -128,10 +184,14 @@ namespace Host
         private static InGameUIController BuildInGame(Transform canvas)
         {
             var inGame = Screen<InGameUIController>(canvas, "InGameUI", LocalizableElementId.Continue, LocalizableElementId.WatchAd);
+            OnClick("InGameUIController.OnPauseClick", inGame.transform, "PauseButton");
             Part<Text>(inGame, "scoreText", "Score");
             Part<Text>(inGame, "multiplierText", "Multiplier");
             Part<Text>(inGame, "carrotsText", "Carrots");
-            Clips(Part<Animator>(inGame, "pauseMenu", "PauseMenu"));
+            Transform pauseMenu = Clips(Part<Animator>(inGame, "pauseMenu", "PauseMenu")).transform;
+            OnClick("InGameUIController.OnResumeClick", pauseMenu, "ResumeButton");
+            OnClick("InGameUIController.ToggleMusicMute", pauseMenu, "MusicButton");
+            OnClick("InGameUIController.ToggleSfxMute", pauseMenu, "SfxButton");
             Transform container = Part<RectTransform>(inGame, "inGamePopups", "InGamePopups");
             inGame.inGamePopupsContainer = (RectTransform)container;
             // ShowPopup's indexes: 0 continue, 1 get carrots, 2 first death, 3 carrot shop.
@@ -143,6 +203,15 @@ namespace Host
             inGame.continuePriceTexts = Array(Ui("ContinuePrice", continuePopup, typeof(Text)).GetComponent<Text>());
             inGame.videoAdButtons = Array(Ui("WatchAdButton", continuePopup, typeof(Button)));
             inGame.videoAdDisabledButtons = Array(Ui("WatchAdButtonDisabled", continuePopup, typeof(Button)));
+            OnClick("InGameUIController.OnBuyContinueClick", continuePopup, "ContinueButton");
+            OnClick("InGameUIController.OnWatchVideoClick", inGame.videoAdButtons[0], inGame.videoAdDisabledButtons[0]);
+            OnClick("InGameUIController.OnCancelContinue", continuePopup, "CancelButton");
+            OnClick("InGameUIController.ShowCarrotShopPopup", inGame.getCarrotsPopup, "GetCarrotsButton");
+            OnClick("InGameUIController.OnCloseGetCarrotsPopup", inGame.getCarrotsPopup, "CloseButton");
+            OnClick("InGameUIController.CloseFirstDeathPopup", inGame.firstDeathPopup, "GotItButton");
+            GameObject noCarrotsAd = Part<GameObject>(inGame, "carrotShopVideoAdDisabledButton", "WatchAdButtonDisabled", inGame.carrotShopPopup);
+            OnClick("InGameUIController.OnWatchVideoAdForCarrots", inGame.carrotShopPopup, "WatchAdButton", noCarrotsAd);
+            OnClick("InGameUIController.OnCloseCarrotShopPopup", inGame.carrotShopPopup, "CloseButton");
             return inGame;
         }
 
@@ -195,7 +264,7 @@ namespace Host
             {
                 panels.Add((RectTransform)Ui("Panel" + i, shop.transform, i == 3 ? typeof(ScrollRect) : typeof(Image)).transform);
                 enabledTabs.Add((RectTransform)Ui("Tab" + i, shop.transform, typeof(Image)).transform);
-                disabledTabs.Add(Ui("TabButton" + i, shop.transform, typeof(Button)).GetComponent<Button>());
+                disabledTabs.Add(OnClick("BunniesUIController.ShowPanel " + i, shop.transform, "TabButton" + i).GetComponent<Button>());
             }
             shop.panels = panels.ToArray();
             shop.tabs_Enabled = enabledTabs.ToArray();
@@ -233,9 +302,18 @@ namespace Host
             Part<Text>(shop, "shopBunnyPopupText", "BuyText", shop.shopBunnyPopup);
             Part<Text>(shop, "shopBunnyPopupPrice", "Price", shop.shopBunnyPopup);
             Part<Text>(shop, "unlockAtMountainText", "UnlockAtMountainText", shop.mountainBunnyPopup);
+            OnClick("BunniesUIController.OnBuyBunnyClick", shop.shopBunnyPopup, "BuyButton");
+            // The carrot count at the top leads to the carrot shop, as does the popup that says there are too few.
+            OnClick("BunniesUIController.OnGetCarrotsClick", shop.transform, "GetCarrotsButton");
+            OnClick("BunniesUIController.OnGetCarrotsClick", shop.getCarrotsPopup, "GetCarrotsButton");
 
             var reveal = Part<NewShopBunnyAnimationController>(shop, "newBunnyAnimation", "NewBunnyAnimation");
             reveal.animator = Clips(reveal.GetComponent<Animator>(), "Outro", "Disable");
+            // The reveal's buttons sit on its overlay.
+            Transform overlay = Part<Animator>(reveal, "uiOverlay", "UiOverlay").transform;
+            OnClick("BunniesUIController.OnGachaponTryClick", Part<GameObject>(reveal, "gachaponTryButton", "TryButton", overlay));
+            OnClick("NewShopBunnyAnimationController.OnPremiumOkClick", Part<GameObject>(reveal, "premiumOkButton", "OKButton", overlay));
+            OnClick("NewShopBunnyAnimationController.OnShareClick", Part<GameObject>(reveal, "shareButton", "ShareButton", overlay));
             BuildGachapon(shop, panels[1]);
             return shop;
         }
@@ -243,6 +321,7 @@ namespace Host
         private static ShopBunnyController Tile(Transform panel, Bunny[] bunnies, BunnyId id, Category category, int price = 0)
         {
             var tile = Ui("Tile_" + id, panel, typeof(ShopBunnyController), typeof(Button)).GetComponent<ShopBunnyController>();
+            OnClick(tile.name + ":ShopBunnyController.OnClick", tile.gameObject);
             tile.bunnyId = id;
             tile.category = category;
             tile.carrotPrice = price;
@@ -256,6 +335,8 @@ namespace Host
         private static void BuildGachapon(BunniesUIController shop, Transform panel)
         {
             var gachapon = Part<GachaponController>(shop, "gachapon", "Gachapon", panel);
+            RectTransform popup = Part<RectTransform>(shop, "gachaponPopup", "GachaponPopup", panel);
+            OnClick("BunniesUIController.OnWatchGachaponVideoClick", Part<Button>(shop, "gachaponVideoAdButton", "WatchAdButton", popup).gameObject);
             gachapon.containerUI = shop.gameObject;
             var dispenser = Ui("Dispenser", gachapon.transform, typeof(GachaDispenserController), typeof(Animator)).GetComponent<GachaDispenserController>();
             dispenser.gachapon = gachapon;
@@ -300,7 +381,7 @@ namespace Host
             var tiles = new List<GameObject>();
             for (int i = 0; i < 9; i++)
             {
-                GameObject tile = Ui("Tile" + i, tilesPanel.transform, typeof(Image));
+                GameObject tile = OnClick("BingoUIController.ShowPopUp " + i, Ui("Tile" + i, tilesPanel.transform, typeof(Image)));
                 Ui("Content", tile.transform);
                 Ui("StampRing", tile.transform, typeof(Image));
                 Ui("StampRingAnimation", tile.transform, typeof(Image), typeof(Animator));
