@@ -183,7 +183,7 @@ namespace Host
 
         private static InGameUIController BuildInGame(Transform canvas)
         {
-            var inGame = Screen<InGameUIController>(canvas, "InGameUI", LocalizableElementId.Continue, LocalizableElementId.WatchAd);
+            var inGame = Screen<InGameUIController>(canvas, "InGameUI");
             OnClick("InGameUIController.OnPauseClick", inGame.transform, "PauseButton");
             Part<Text>(inGame, "scoreText", "Score");
             Part<Text>(inGame, "multiplierText", "Multiplier");
@@ -203,21 +203,25 @@ namespace Host
             inGame.continuePriceTexts = Array(Ui("ContinuePrice", continuePopup, typeof(Text)).GetComponent<Text>());
             inGame.videoAdButtons = Array(Ui("WatchAdButton", continuePopup, typeof(Button)));
             inGame.videoAdDisabledButtons = Array(Ui("WatchAdButtonDisabled", continuePopup, typeof(Button)));
-            OnClick("InGameUIController.OnBuyContinueClick", continuePopup, "ContinueButton");
-            OnClick("InGameUIController.OnWatchVideoClick", inGame.videoAdButtons[0], inGame.videoAdDisabledButtons[0]);
+            // The popups' buttons and labels.
+            Label(OnClick("InGameUIController.OnBuyContinueClick", continuePopup, "ContinueButton").transform, "Continue", LocalizableElementId.Continue);
+            Label(OnClick("InGameUIController.OnWatchVideoClick", inGame.videoAdButtons[0], inGame.videoAdDisabledButtons[0]).transform, "WatchAd", LocalizableElementId.WatchAd);
             OnClick("InGameUIController.OnCancelContinue", continuePopup, "CancelButton");
-            OnClick("InGameUIController.ShowCarrotShopPopup", inGame.getCarrotsPopup, "GetCarrotsButton");
+            Label(inGame.getCarrotsPopup, "NotEnoughCarrots", LocalizableElementId.NotEnoughCarrots);
+            Label(OnClick("InGameUIController.ShowCarrotShopPopup", inGame.getCarrotsPopup, "GetCarrotsButton").transform, "GetCarrots", LocalizableElementId.GetCarrots);
             OnClick("InGameUIController.OnCloseGetCarrotsPopup", inGame.getCarrotsPopup, "CloseButton");
-            OnClick("InGameUIController.CloseFirstDeathPopup", inGame.firstDeathPopup, "GotItButton");
+            Label(inGame.firstDeathPopup, "DontHitTheSlopes", LocalizableElementId.DontHitTheSlopes);
+            Label(OnClick("InGameUIController.CloseFirstDeathPopup", inGame.firstDeathPopup, "GotItButton").transform, "GotIt", LocalizableElementId.GotIt);
+            Label(inGame.carrotShopPopup, "CarrotStore", LocalizableElementId.CarrotStore);
             GameObject noCarrotsAd = Part<GameObject>(inGame, "carrotShopVideoAdDisabledButton", "WatchAdButtonDisabled", inGame.carrotShopPopup);
-            OnClick("InGameUIController.OnWatchVideoAdForCarrots", inGame.carrotShopPopup, "WatchAdButton", noCarrotsAd);
+            Label(OnClick("InGameUIController.OnWatchVideoAdForCarrots", inGame.carrotShopPopup, "WatchAdButton", noCarrotsAd).transform, "WatchAd", LocalizableElementId.WatchAd);
             OnClick("InGameUIController.OnCloseCarrotShopPopup", inGame.carrotShopPopup, "CloseButton");
             return inGame;
         }
 
         private static TutorialUIController BuildTutorial(Transform canvas)
         {
-            var tutorial = Screen<TutorialUIController>(canvas, "TutorialUI", LocalizableElementId.DontHitTheSlopes, LocalizableElementId.PreviewYourJump, LocalizableElementId.GotIt);
+            var tutorial = Screen<TutorialUIController>(canvas, "TutorialUI", LocalizableElementId.PreviewYourJump);
             // The hold-and-release hint: child 0 the art, child 1 the Chinese title text.
             GameObject hint = Label(tutorial.transform, "HoldAndRelease", LocalizableElementId.HoldAndRelease, LocalizableElementType.Text, true);
             Ui("HintArt", hint.transform, typeof(Image));
@@ -305,12 +309,19 @@ namespace Host
             OnClick("BunniesUIController.OnBuyBunnyClick", shop.shopBunnyPopup, "BuyButton");
             // The carrot count at the top leads to the carrot shop, as does the popup that says there are too few.
             OnClick("BunniesUIController.OnGetCarrotsClick", shop.transform, "GetCarrotsButton");
-            OnClick("BunniesUIController.OnGetCarrotsClick", shop.getCarrotsPopup, "GetCarrotsButton");
+            Label(shop.getCarrotsPopup, "NotEnoughCarrots", LocalizableElementId.NotEnoughCarrots);
+            Label(OnClick("BunniesUIController.OnGetCarrotsClick", shop.getCarrotsPopup, "GetCarrotsButton").transform, "GetCarrots", LocalizableElementId.GetCarrots);
+            Label(shop.bingoBunnyPopup, "UnlockByBingo", LocalizableElementId.UnlockByBingo);
+            Label(shop.noInternetPopup, "NoInternetConnection", LocalizableElementId.NoInternetConnection);
+            foreach (RectTransform popup in shop.popups)
+                if (popup.name.StartsWith("PremiumBunny"))
+                    Label(popup, "BuyThisBunny", LocalizableElementId.BuyThisBunny);
 
             var reveal = Part<NewShopBunnyAnimationController>(shop, "newBunnyAnimation", "NewBunnyAnimation");
             reveal.animator = Clips(reveal.GetComponent<Animator>(), "Outro", "Disable");
             // The reveal's buttons sit on its overlay.
             Transform overlay = Part<Animator>(reveal, "uiOverlay", "UiOverlay").transform;
+            Part<Text>(reveal, "bunnyNameText", "BunnyName", overlay);
             OnClick("BunniesUIController.OnGachaponTryClick", Part<GameObject>(reveal, "gachaponTryButton", "TryButton", overlay));
             OnClick("NewShopBunnyAnimationController.OnPremiumOkClick", Part<GameObject>(reveal, "premiumOkButton", "OKButton", overlay));
             OnClick("NewShopBunnyAnimationController.OnShareClick", Part<GameObject>(reveal, "shareButton", "ShareButton", overlay));
