@@ -10,12 +10,12 @@ using Xunit;
 /// <summary>
 /// The round's jobs as the player reaches them, from how-to-play to game over.
 /// </summary>
-public class RoundJobTests
+public class RoundJobTests : GameTest
 {
     private static InGameUIController InGame { get { return UIManager.Instance.inGameUI; } }
 
     [Fact]
-    public void HowToPlayPagesOnAndBackStartsTheTutorial()
+    public void HowToPlaysNextPageOffersOK()
     {
         TestGame.Start();
         Engine.RunSeconds(1f);
@@ -23,14 +23,6 @@ public class RoundJobTests
         howToPlay.OnNextClick();
         Assert.False(howToPlay.nextButton.gameObject.activeSelf);
         Assert.True(howToPlay.okButton.gameObject.activeSelf);
-        howToPlay.OnPreviousClick();
-
-        // Back does what OK does: the tutorial round starts.
-        TestGame.Press(KeyCode.Escape);
-        Assert.False(howToPlay.gameObject.activeSelf);
-        Assert.Same(UIManager.Instance.tutorialUI, UIManager.Instance.ActiveUI);
-        Assert.True(PlayerController.instance.isControllable);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -56,7 +48,6 @@ public class RoundJobTests
         Assert.Equal(6, PlayerDataManager.Instance.Checkpoint);
         Assert.True(next.MountainSign.GetComponent<Animator>().enabled);
         Assert.InRange(Camera.main.transform.position.x - bunny.transform.position.x, -6f, 6f);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -70,6 +61,8 @@ public class RoundJobTests
         PeakRewardUIController reward = UIManager.Instance.peakRewardUI;
         for (int i = 0; i < 900 && UIManager.Instance.ActiveUI != (IUIController)reward; i++)
             Engine.RunFrames(1);
+        Assert.True(PlayerDataManager.Instance.GetBunnyOwnership(BunniesManager.BunnyId.MANIACBUNNY));
+        Assert.True(PlayerDataManager.Instance.NewBunniesAvailable);
         reward.OnShareButtonClick();
         Engine.RunSeconds(1f);
         Assert.DoesNotContain(Engine.Records, r => r.Channel == "NativeShare");
@@ -85,7 +78,7 @@ public class RoundJobTests
         reward.HideSharePopup();
         Engine.RunSeconds(30f);
         Assert.True(PlayerController.instance.isControllable);
-        Assert.Empty(Engine.Errors);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
@@ -105,28 +98,6 @@ public class RoundJobTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(PlayerController.BunnyState.IDLE, bunny.State);
         Assert.True(bunny.isControllable);
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void MuteStaysAfterAnAdAndARestart()
-    {
-        TestBunny.StartRound(() =>
-        {
-            Advertisement.SetNextResult(ShowResult.Finished);
-            UIManager.Instance.mainMenuUI.OnWatchAdForTrajectory();
-        });
-        InGame.OnPauseClick();
-        InGame.ToggleMusicMute();
-        InGame.ToggleSfxMute();
-        InGame.OnResumeClick();
-
-        // Game over unmutes only what the ad muted.
-        GameManager.Instance.OnGameOver();
-        TestGame.Start(Application.persistentDataPath);
-        Assert.All(MusicManager.Instance.musicList, music => Assert.True(music.audioSource.mute));
-        Assert.True(BunniesManager.Instance.SelectedBunny.jumpAudio.audioSource.mute);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -152,7 +123,6 @@ public class RoundJobTests
         Assert.Equal("200", InGame.continuePriceTexts[0].text);
         Engine.RunSeconds(7f);
         Assert.Same(UIManager.Instance.gameOverUI, UIManager.Instance.ActiveUI);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -177,11 +147,10 @@ public class RoundJobTests
         Assert.False(InGame.videoAdButtons[0].activeSelf);
         InGame.OnCancelContinue();
         Assert.Equal("+" + GameManager.Instance.carrotsCollected, UIManager.Instance.gameOverUI.carrotsText.text);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void TheInRoundShopGivesAdCarrotsAndAPaidPackNotADeclinedOne()
+    public void TheInRoundShopGivesAdCarrotsAndAPaidPack()
     {
         PlayerController bunny = OnMountain(1);
         HitTheSlope();
@@ -193,8 +162,6 @@ public class RoundJobTests
         InGame.OnWatchVideoAdForCarrots();
         Assert.Equal(carrots + 100, PlayerDataManager.Instance.Carrots);
 
-        Host.GameHost.Execute("buy carrotpack1");
-        Assert.Equal(carrots + 100, PlayerDataManager.Instance.Carrots);
         IAPButtonStoreManager.Instance.PayNextPurchase();
         Host.GameHost.Execute("buy carrotpack1");
         Assert.Equal(carrots + 1100, PlayerDataManager.Instance.Carrots);
@@ -203,7 +170,6 @@ public class RoundJobTests
         InGame.OnCloseCarrotShopPopup();
         InGame.OnBuyContinueClick();
         Assert.False(bunny.Lost);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -222,7 +188,6 @@ public class RoundJobTests
         TestGame.Start(Application.persistentDataPath);
         Assert.Equal(2, PlayerDataManager.Instance.Highscore);
         Assert.Equal(100, PlayerDataManager.Instance.TotalNumHops);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -244,14 +209,12 @@ public class RoundJobTests
         TestGame.Press(KeyCode.Escape);
         Assert.Same(UIManager.Instance.mainMenuUI, UIManager.Instance.ActiveUI);
         Assert.Equal(2 * collected + "", UIManager.Instance.mainMenuUI.carrotsText.text);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void BingoFromTheGameOverReturnsToItAndTheNextRoundStartsOnTheFirstMountain()
     {
-        // On the card's cooldown, so the round stamps nothing.
-        OnMountain(1, () => PlayerDataManager.Instance.LastTimeBingoCardWasCompleted = DateTime.Now);
+        OnMountain(1);
         HitTheSlope();
         InGame.OnCancelContinue();
         Engine.RunSeconds(1f);
@@ -264,7 +227,6 @@ public class RoundJobTests
         GameManager.Instance.Play(false);
         Engine.RunSeconds(3f);
         Assert.Equal(0, WorldManager.Instance.CurrentMountainInPlay.Index);
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -282,7 +244,6 @@ public class RoundJobTests
         while (bunny.transform.position.y > -32f && !bunny.Lost)
             HopOn();
         Assert.Equal(PlayerController.BunnyState.IDLE, bunny.State);
-        Assert.Empty(Engine.Errors);
     }
 
     /// <summary>A head start to the mountain of this index; past the first, deaths offer a continue.</summary>

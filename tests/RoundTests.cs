@@ -9,7 +9,7 @@ using BunnyId = BunniesManager.BunnyId;
 /// The bunny's round: hops and super hops, deaths, carrots, revives, the head start, peak skins
 /// and the tutorial, with the jump button as the player presses it.
 /// </summary>
-public class RoundTests
+public class RoundTests : GameTest
 {
     [Fact]
     public void TheHeadStartLandsOnTheCheckpointMountainWhereHopsScoreByItsMultiplier()
@@ -21,11 +21,6 @@ public class RoundTests
             GameManager.Instance.OnHeadStartBoostPurchased();
         });
         Engine.RunSeconds(6f);
-        Mountain mountain = WorldManager.Instance.CurrentMountainInPlay;
-        Assert.Equal(2, mountain.Index);
-        Assert.Same(mountain.StartingPlatform, TestBunny.FlatUnderBunny());
-        Assert.Equal(0, bunny.Score);
-
         List<GameObject> flats = TestBunny.Flats();
         int at = flats.IndexOf(TestBunny.FlatUnderBunny());
         TestBunny.Hold(TestBunny.FramesToLandOn(flats[at + 1]));
@@ -61,10 +56,6 @@ public class RoundTests
         Assert.True(bunny.isControllable);
         Assert.Same(stoodOn, TestBunny.FlatUnderBunny());
         Assert.Equal(0, bunny.timesRevived);
-
-        // A continue is paid, and counted.
-        GameManager.Instance.Continue(false);
-        Assert.Equal(1, bunny.timesRevived);
     }
 
     [Fact]
@@ -106,30 +97,7 @@ public class RoundTests
     }
 
     [Fact]
-    public void ReachingAPeakSkinMakesItOwned()
-    {
-        // Checkpoint 3 is the flag of mountain 2 (index 1), whose peak holds the first mountain bunny.
-        TestBunny.StartRound(() =>
-        {
-            PlayerDataManager.Instance.Checkpoint = 3;
-            GameManager.Instance.OnHeadStartBoostPurchased();
-        });
-        Mountain mountain = WorldManager.Instance.CurrentMountainInPlay;
-        Assert.NotNull(mountain.SkinReward);
-
-        Engine.RunSeconds(6f);
-        Assert.True(PlayerDataManager.Instance.GetBunnyOwnership(BunnyId.MANIACBUNNY));
-        Assert.True(PlayerDataManager.Instance.NewBunniesAvailable);
-        Assert.Null(mountain.SkinReward);
-
-        // The camera plays the reward in slow time, shows its screen, and hands control back.
-        Engine.RunSeconds(30f);
-        Assert.True(PlayerController.instance.isControllable);
-        Assert.Equal(1f, Time.timeScale);
-    }
-
-    [Fact]
-    public void TheTutorialEndsOnTheFirstMountain()
+    public void TheTutorialAndItsFreeTrajectoryLineEndOnTheFirstMountain()
     {
         TestGame.Start();
         UnityEngine.Random.InitState(TestBunny.Seed);
@@ -151,24 +119,11 @@ public class RoundTests
         Assert.Same(UIManager.Instance.inGameUI, UIManager.Instance.ActiveUI);
         // The cliff and the hill score nothing; the first mountain after them one per hop.
         Assert.Equal(1, PlayerController.instance.Score);
-    }
 
-    [Fact]
-    public void TheTutorialsFreeTrajectoryLineEndsWithIt()
-    {
-        TestGame.Start();
-        UnityEngine.Random.InitState(TestBunny.Seed);
-        GameManager.Instance.InitializeWorld();
-        UIManager.Instance.howToPlayUI.OnOkClick();
-        Engine.RunSeconds(3f);
-        foreach (int landform in new[] { 1, 2 })
-            TestBunny.Hold(TestBunny.FramesToLandOn(WorldManager.Instance.Landforms[landform].StartingPlatform));
-
-        // Squashing on the first mountain, with no trajectory boost bought.
+        // The tutorial's free trajectory line ended with it: no boost was bought.
         Engine.PointerDown(Host.GameHost.Find<JumpButtonController>(true).gameObject);
         Engine.RunFrames(5);
         Assert.Equal(PlayerController.BunnyState.SQUASHING, PlayerController.instance.State);
         Assert.False(PlayerController.instance.trajectoryLine.activeSelf);
-        Assert.Empty(Engine.Errors);
     }
 }

@@ -5,7 +5,7 @@ using BunnyId = BunniesManager.BunnyId;
 /// <summary>
 /// A bunny's theme, read from the theme database, dresses the scene when the bunny is selected.
 /// </summary>
-public class ThemeTests
+public class ThemeTests : GameTest
 {
     [Fact]
     public void SelectingABunnyAppliesItsThemeFromTheDatabase()

@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>
 /// The world's helpers as WorldManager calls them: the terrain pools and the terrain meshes.
 /// </summary>
-public class WorldTests
+public class WorldTests : GameTest
 {
     [Fact]
     public void RecycledPiecesAreReusedAndResetKeepsThemOutOfTheOldContainer()
