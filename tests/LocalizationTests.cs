@@ -18,15 +18,9 @@ public class LocalizationTests : GameTest
     {
         TestGame.InLocale(locale, () =>
         {
-            var card = new BingoCard(BingoDifficulty.Easy);
-            card.Tiles[0] = new BingoTile(BunnyId.FATBUNNY, BingoCondition.Buy, null);
-            card.Tiles[1] = new BingoTile(BunnyId.FATBUNNY, BingoCondition.Carrots, 50);
-            card.Tiles[2] = new BingoTile(null, BingoCondition.Hops, 10);
-            card.Tiles[3] = new BingoTile(BunnyId.FATBUNNY, BingoCondition.Mountain, 3);
-            card.Tiles[4] = new BingoTile(BunnyId.FATBUNNY, BingoCondition.Points, 200);
-            for (int i = 5; i < 9; i++)
-                card.Tiles[i] = new BingoTile(null, BingoCondition.Hops, 10000);
-            TestGame.StartReturning(card);
+            TestGame.StartReturning(TestGame.Card(new BingoTile(BunnyId.FATBUNNY, BingoCondition.Buy, null),
+                new BingoTile(BunnyId.FATBUNNY, BingoCondition.Carrots, 50), new BingoTile(null, BingoCondition.Hops, 10),
+                new BingoTile(BunnyId.FATBUNNY, BingoCondition.Mountain, 3), new BingoTile(BunnyId.FATBUNNY, BingoCondition.Points, 200)));
             BingoUIController bingo = UIManager.Instance.bingoUI;
             UIManager.Instance.ShowBingoUI(true);
             Text popUpText = Host.GameHost.FindObject("PopUpText").GetComponent<Text>();

@@ -22,19 +22,12 @@ public class ShopJobTests : GameTest
     [Fact]
     public void ARoundsResultsStampTheTilesTheyMeetAndTheCardIsSaved()
     {
-        // On mountain 3 (index 2) a hop scores 3: the first of each pair of tiles is met, not the
-        // second, which asks one more (points, mountain index, hops).
-        var card = new BingoCard(BingoDifficulty.Easy);
-        int[] met = { 0, 1, 5 }, missed = { 2, 3, 4 };
-        BingoCondition[] conditions = { BingoCondition.Points, BingoCondition.Mountain, BingoCondition.Hops };
-        int[] values = { 3, 2, 1 };
-        for (int i = 0; i < 3; i++)
-        {
-            card.Tiles[met[i]] = new BingoTile(null, conditions[i], values[i]);
-            card.Tiles[missed[i]] = new BingoTile(null, conditions[i], values[i] + 1);
-        }
-        for (int i = 6; i < 9; i++)
-            card.Tiles[i] = new BingoTile(null, BingoCondition.Hops, 10000);
+        // On mountain 3 (index 2) a hop scores 3: tiles 0, 1 and 5 ask no more than that (points,
+        // mountain index, hops), tiles 2, 3 and 4 one more.
+        BingoCard card = TestGame.Card(new BingoTile(null, BingoCondition.Points, 3), new BingoTile(null, BingoCondition.Mountain, 2),
+            new BingoTile(null, BingoCondition.Points, 4), new BingoTile(null, BingoCondition.Mountain, 3),
+            new BingoTile(null, BingoCondition.Hops, 2), new BingoTile(null, BingoCondition.Hops, 1));
+        bool[] expected = { true, true, false, false, false, true, false, false, false };
         TestBunny.StartRound(() =>
         {
             Data.Checkpoint = 4;
@@ -47,9 +40,6 @@ public class ShopJobTests : GameTest
         Assert.Same(UI.bingoUI, UI.ActiveUI);
 
         Engine.RunSeconds(4f);
-        bool[] expected = new bool[9];
-        foreach (int i in met)
-            expected[i] = true;
         Assert.Equal(expected, Array.ConvertAll(UI.bingoUI.tiles, t => t.transform.Find("StampRing").gameObject.activeSelf));
         TestGame.Press(KeyCode.Escape);
         Assert.Same(UI.gameOverUI, UI.ActiveUI);
@@ -60,13 +50,7 @@ public class ShopJobTests : GameTest
     [Fact]
     public void ACompletedCardGivesItsBunnyInTheShopAndANewCard()
     {
-        BingoCard card = null;
-        TestBunny.StartRound(() =>
-        {
-            card = Card();
-            foreach (int i in new[] { 0, 4, 8 })
-                card.Tiles[i] = FatOwned();
-        });
+        BingoCard card = StartRoundOnAWinningCard();
         // A draw whose reward is a bingo bunny rather than carrots.
         UnityEngine.Random.InitState(1);
         DateTime before = DateTime.Now;
@@ -89,13 +73,7 @@ public class ShopJobTests : GameTest
     [Fact]
     public void BackWaitsForTheStampsAndACarrotCardPaysDrawsANewCardAndCoolsDown()
     {
-        BingoCard card = null;
-        TestBunny.StartRound(() =>
-        {
-            card = Card();
-            foreach (int i in new[] { 0, 4, 8 })
-                card.Tiles[i] = FatOwned();
-        });
+        BingoCard card = StartRoundOnAWinningCard();
         // A draw whose reward is carrots.
         UnityEngine.Random.InitState(3);
         DateTime before = DateTime.Now;
@@ -349,5 +327,16 @@ public class ShopJobTests : GameTest
 
     private static BingoTile FatOwned() { return new BingoTile(BunnyId.FATBUNNY, BingoCondition.Buy, null); }
 
-
+    /// <summary>A round whose card is won at its game over: the owned bunny fills the diagonal.</summary>
+    private static BingoCard StartRoundOnAWinningCard()
+    {
+        BingoCard card = null;
+        TestBunny.StartRound(() =>
+        {
+            card = Card();
+            foreach (int i in new[] { 0, 4, 8 })
+                card.Tiles[i] = FatOwned();
+        });
+        return card;
+    }
 }

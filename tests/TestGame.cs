@@ -42,15 +42,19 @@ public static class TestGame
         return Start(folder);
     }
 
+    /// <summary>A card with these first tiles; the rest ask for 10000 hops, which no test round makes.</summary>
+    public static BingoCard Card(params BingoTile[] tiles)
+    {
+        var card = new BingoCard(BingoDifficulty.Easy);
+        for (int i = 0; i < card.Tiles.Length; i++)
+            card.Tiles[i] = i < tiles.Length ? tiles[i] : new BingoTile(null, BingoCondition.Hops, 10000);
+        return card;
+    }
+
     /// <summary>Saves a bingo card in the data folder, as a returning player has one, for the next start.</summary>
     public static void SaveCard(BingoCard card = null)
     {
-        if (card == null)
-        {
-            card = new BingoCard(BingoDifficulty.Easy);
-            for (int i = 0; i < card.Tiles.Length; i++)
-                card.Tiles[i] = new BingoTile(null, BingoCondition.Hops, 10000);
-        }
+        card = card ?? Card();
         using (FileStream file = File.Create(UnityEngine.Application.persistentDataPath + "/bingo.txt"))
             new BinaryFormatter().Serialize(file, card);
     }
