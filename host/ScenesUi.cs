@@ -82,12 +82,15 @@ namespace Host
         }
 
         /// <summary>A screen under the canvas with its animator: showing ends by enabling input,
-        /// hiding by disabling the screen, and closing a popup by disabling the popups.</summary>
+        /// hiding by disabling the screen, and closing a popup by disabling the popups. Show and
+        /// hide are one motion, a popup's show and hide another.</summary>
         private static T Screen<T>(Transform canvas, string name, params LocalizableElementId[] labels) where T : Component
         {
             GameObject screen = Ui(name, canvas, typeof(T), typeof(Animator));
             screen.SetActive(typeof(T) == typeof(BingoUIController));
             Clips(screen.GetComponent<Animator>(), "Show", "EnableInput", "Hide", "Disable", "HidePopup", "DisablePopups");
+            screen.GetComponent<Animator>().AddMotion("Show", "Hide", "ShowSlide", "HideSlide");
+            screen.GetComponent<Animator>().AddMotion("ShowPopup", "HidePopup");
             // Most screens reach their animator through a field, the others with GetComponent.
             if (typeof(T).GetField("animator") != null)
                 Set(screen.GetComponent<T>(), "animator", screen.GetComponent<Animator>());

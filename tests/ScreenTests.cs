@@ -57,6 +57,17 @@ public class ScreenTests : GameTest
     }
 
     [Fact]
+    public void BackWhileTheMenusHideClipPlaysKeepsTheMenuOnAndItsButtonsWork()
+    {
+        TestGame.StartReturning();
+        foreach (string line in new[] { "click UIManager.ShowBunniesUI false", "wait 0.2", "back", "wait 1", "click GameManager.Play false", "wait 1" })
+            Host.GameHost.Execute(line);
+
+        Assert.Same(UIManager.Instance.inGameUI, UIManager.Instance.ActiveUI);
+        Assert.False(UIManager.Instance.mainMenuUI.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void ATileShowsItsBunnysStateAndItsClickSelectsOrOffersIt()
     {
         TestGame.Start();

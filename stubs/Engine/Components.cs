@@ -3,6 +3,9 @@
 // Mesh, Material, Texture2D, Sprite (its bounds from its size at 100 pixels per unit), TextAsset,
 // AudioSource, AudioClip, ParticleSystem, and the Animator, which keeps triggers, floats and speed
 // and, where the host gives it clip events, calls the clip's method when its trigger's clip ends.
+// Triggers the host puts in one motion take turns, as a state machine's clips do: a trigger of
+// the motion ends the clip it was playing, and that clip's events still ahead never fire. Clips
+// of other motions run alongside and keep their events.
 // Also the attributes the game's scripts carry.
 using System;
 using System.Collections.Generic;
@@ -43,6 +46,7 @@ namespace UnityEngine
         }
 
         internal List<ClipEvent> clipEvents = new List<ClipEvent>();
+        internal List<string[]> motions = new List<string[]>();
         [NonSerialized] private HashSet<string> triggers = new HashSet<string>();
         [NonSerialized] private Dictionary<string, float> floats = new Dictionary<string, float>();
 
@@ -54,9 +58,18 @@ namespace UnityEngine
             clipEvents.Add(new ClipEvent { trigger = trigger, method = method, length = length });
         }
 
+        /// <summary>Puts the triggers' clips in one motion: each ends the one playing.</summary>
+        public void AddMotion(params string[] triggers)
+        {
+            motions.Add(triggers);
+        }
+
         public void SetTrigger(string name)
         {
             triggers.Add(name);
+            foreach (string[] motion in motions)
+                if (Array.IndexOf(motion, name) >= 0)
+                    Engine.EndClips(this, motion);
             foreach (ClipEvent e in clipEvents)
                 if (e.trigger == name)
                     Engine.ScheduleClipEvent(this, name, e.method, e.length);

@@ -500,6 +500,12 @@ namespace UnityStandIn
             clipEvents.RemoveAll(e => e.Animator == animator && e.Trigger == trigger && e.Update == animatorUpdates);
         }
 
+        /// <summary>The clips of a motion end: their events still ahead never fire.</summary>
+        internal static void EndClips(Animator animator, string[] motion)
+        {
+            clipEvents.RemoveAll(e => e.Animator == animator && Array.IndexOf(motion, e.Trigger) >= 0);
+        }
+
         private static void FireClipEvents()
         {
             animatorUpdates++;
