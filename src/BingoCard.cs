@@ -184,6 +184,7 @@ public class BingoCard
 	public int[] CheckForNewMatches(BunniesManager.BunnyId bunny, int score, int mountainReached, int numCarrots, int numHops, int numSuperHops)
 	{
 		List<int> tileIndicesToStamp = new List<int>();
+		bool wasCompleted = this.isCompleted;
 
 		for(int i = 0; i < this.tiles.Length; i++)
 		{
@@ -264,7 +265,8 @@ public class BingoCard
 			this.winningCombination = new int[]{2, 4, 6};
 		}
 
-		if(this.isCompleted)
+		// The reward is drawn once, when the card is completed; later checks keep it.
+		if(this.isCompleted && !wasCompleted)
 		{
 			this.GenerateReward();
 			BingoUIController.instance.SetReward(this.reward);

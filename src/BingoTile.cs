@@ -101,6 +101,11 @@ public class BingoTile
 
 	public static bool operator ==(BingoTile firstTile, BingoTile secondTile)
 	{
+		if(firstTile is null || secondTile is null)
+		{
+			return firstTile is null && secondTile is null;
+		}
+
 		return firstTile.Condition == secondTile.Condition &&
 			firstTile.Value == secondTile.Value &&
 			firstTile.Bunny == secondTile.Bunny;

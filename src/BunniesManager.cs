@@ -134,9 +134,11 @@ public class BunniesManager : MonoBehaviour
 
     public void ToggleBunny()
     {
-        // This assumes the enum values run from 0 and line up with the array length. For example,
-        // with 51 bunnies, id 50 wraps to 0. Ids beyond the array length are never reached.
-        BunnyId nextId = (BunnyId)(((int)SelectedBunnyId + 1) % bunnies.Length);
+        // Steps to the next bunny in the bunnies array, wrapping from the last to the first, so only
+        // ids that have a scene Bunny are selected.
+        int index;
+        skinIndices.TryGetValue(SelectedBunnyId, out index);
+        BunnyId nextId = bunnies[(index + 1) % bunnies.Length].bunnyId;
         SelectBunny(nextId);
     }
 

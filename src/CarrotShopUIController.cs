@@ -1,6 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine;
-using UnityEngine.Purchasing.IAPButton;
+using static UnityEngine.Purchasing.IAPButton;
 
 /// <summary>
 /// Shop screen; shows the carrot balance and grants 100 carrots for a finished rewarded video.

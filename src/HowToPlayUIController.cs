@@ -133,6 +133,10 @@ public class HowToPlayUIController : MonoBehaviour, IUIController
     {
         ResetTriggers();
         animator.SetTrigger("Previous");
+
+        // Back on the first page, the next button is offered again in place of OK.
+        nextButton.gameObject.SetActive(true);
+        okButton.gameObject.SetActive(false);
     }
 
 

@@ -244,13 +244,10 @@ public class InGameUIController : MonoBehaviour, IUIController
         }
 
         // After an ad continue has been used, the video buttons are hidden so only the paid
-        // continue is offered.
-        if (watchedAd)
+        // continue is offered; until then they are shown.
+        foreach (GameObject button in videoAdButtons)
         {
-            foreach (GameObject button in videoAdButtons)
-            {
-                button.SetActive(false);
-            }
+            button.SetActive(!watchedAd);
         }
 
         GameManager.Instance.SetContinuePrice();

@@ -40,8 +40,7 @@ public class LocalizationManager : MonoBehaviour
         }
         DontDestroyOnLoad(this.gameObject);
 		
-		// Fixed capacity of 100: more than 100 registrations within one frame would overflow the
-		// buffer.
+		// Starts with room for 100 registrations in one frame and doubles when more come.
 		localizableElementBuffer = new LocalizableUIElement[100];
     }
 
@@ -49,6 +48,8 @@ public class LocalizationManager : MonoBehaviour
     {
         // Elements are queued, not localized at once, because the dictionary may still be empty
         // when an element's Start runs.
+        if (numElementsInBuffer == localizableElementBuffer.Length)
+            System.Array.Resize(ref localizableElementBuffer, numElementsInBuffer * 2);
         localizableElementBuffer[numElementsInBuffer] = localizableUIElement;
         numElementsInBuffer++;
     }

@@ -236,11 +236,12 @@ public class MonetizationManager : MonoBehaviour
         }
 
 
-        if (AdCallback != null)
-            AdCallback(converter);
-
-
+        // Cleared before the call, so an ad that the callback shows keeps its own callback.
+        System.Action<AdResult> callback = AdCallback;
         AdCallback = null;
+
+        if (callback != null)
+            callback(converter);
     }
 
     void SampleUnityAdsCallback(UnityEngine.Advertisements.ShowResult result)

@@ -33,4 +33,14 @@ public class BingoTileTests
         Assert.False(points.Verify(BunniesManager.BunnyId.FATBUNNY, 199, 200, 200, 200, 200));
         Assert.True(points.Verify(BunniesManager.BunnyId.FATBUNNY, 200, 0, 0, 0, 0));
     }
+
+    [Fact]
+    public void TilesAreEqualByTheirRuleAndNeverEqualToNull()
+    {
+        var tile = new BingoTile(null, BingoCondition.Hops, 10);
+        Assert.True(tile == new BingoTile(null, BingoCondition.Hops, 10));
+        Assert.True(tile != new BingoTile(BunniesManager.BunnyId.FATBUNNY, BingoCondition.Hops, 10));
+        Assert.False(tile == null);
+        Assert.True(null != tile);
+    }
 }

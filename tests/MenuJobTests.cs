@@ -4,7 +4,7 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.Purchasing.IAPButton;
+using static UnityEngine.Purchasing.IAPButton;
 using UnityStandIn;
 using Xunit;
 using BunnyId = BunniesManager.BunnyId;
@@ -48,6 +48,18 @@ public class MenuJobTests : GameTest
             foreach (LocalizableElementId id in Enum.GetValues(typeof(LocalizableElementId)))
                 Assert.False(string.IsNullOrEmpty(LocalizationDictionary.Instance.GetLocalizedElement(id)), id.ToString());
         });
+    }
+
+    [Fact]
+    public void MoreThanAHundredLabelsStartingInOneFrameAreAllLocalized()
+    {
+        Text label = Returning().transform.Find("Gachapon").GetComponent<Text>();
+        label.text = "";
+        var copies = new System.Collections.Generic.List<Text>();
+        for (int i = 0; i < 101; i++)
+            copies.Add(UnityEngine.Object.Instantiate(label, label.transform.parent));
+        Engine.RunFrames(2);
+        Assert.All(copies, copy => Assert.Equal("Gachapon", copy.text));
     }
 
     [Fact]

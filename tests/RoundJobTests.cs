@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.Purchasing.IAPButton;
+using static UnityEngine.Purchasing.IAPButton;
 using UnityStandIn;
 using Xunit;
 
@@ -15,7 +15,7 @@ public class RoundJobTests : GameTest
     private static InGameUIController InGame { get { return UIManager.Instance.inGameUI; } }
 
     [Fact]
-    public void HowToPlaysNextPageOffersOK()
+    public void HowToPlaysNextPageOffersOKAndItsFirstPageNext()
     {
         TestGame.Start();
         Engine.RunSeconds(1f);
@@ -23,6 +23,9 @@ public class RoundJobTests : GameTest
         howToPlay.OnNextClick();
         Assert.False(howToPlay.nextButton.gameObject.activeSelf);
         Assert.True(howToPlay.okButton.gameObject.activeSelf);
+        howToPlay.OnPreviousClick();
+        Assert.True(howToPlay.nextButton.gameObject.activeSelf);
+        Assert.False(howToPlay.okButton.gameObject.activeSelf);
     }
 
     [Fact]

@@ -3,7 +3,7 @@ using System.IO;
 using Host;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityEngine.Purchasing.IAPButton;
+using static UnityEngine.Purchasing.IAPButton;
 using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
@@ -55,6 +55,10 @@ public class ShopJobTests : GameTest
         UnityEngine.Random.InitState(1);
         DateTime before = DateTime.Now;
         GameManager.Instance.OnGameOver();
+        // A check of the won card before its reward is claimed keeps the reward it promised.
+        BingoReward reward = card.Reward;
+        card.CheckForNewMatches(BunnyId.FATBUNNY, 0, 0, 0, 0, 0);
+        Assert.Same(reward, card.Reward);
         Engine.RunSeconds(8f);
 
         Assert.True(Data.GetBunnyOwnership(((BingoSkinReward)card.Reward).SkinId));
