@@ -92,11 +92,7 @@ public class Bunny : MonoBehaviour {
         }
     }
 
-    /// <summary>
-    /// This field has no SerializeField attribute, so the inspector never shows or saves it and it
-    /// stays at 0 unless set in code.
-    /// </summary>
-    [Range(0.0f, 1.0f)] private float farBackgroundPropFrequency;
+    [SerializeField, Range(0.0f, 1.0f)] private float farBackgroundPropFrequency;
     public float FarBackgroundPropFrequency {
         get {
             return farBackgroundPropFrequency;

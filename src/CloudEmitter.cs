@@ -22,7 +22,8 @@ public class CloudEmitter : MonoBehaviour
    public float speedRandomFactor;
    public float scaleRandomFactor;
 
-   private bool isEmitting;
+   // Clouds come from the start; StopEmission halts them until StartEmission.
+   private bool isEmitting = true;
 
    private float lastEmissionTime;
    private float nextEmissionPeriod;
@@ -41,7 +42,7 @@ public class CloudEmitter : MonoBehaviour
 
    private void FixedUpdate()
    {
-      if(Time.time - lastEmissionTime > nextEmissionPeriod)
+      if(isEmitting && Time.time - lastEmissionTime > nextEmissionPeriod)
       {
          Emit();
       }

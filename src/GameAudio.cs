@@ -32,6 +32,9 @@ public class GameAudio : MonoBehaviour
         if (audioSource == null) { return; }
         // An empty or null clip list makes Play do nothing.
         if (audioClips == null || audioClips.Length < 1) { return; }
+        // After Pause, Play resumes the paused clip and ignores the delay; no new clip is chosen
+        // and the order does not advance.
+        if (isPaused) { UnPause(); return; }
 
         AudioClip clip;
 
@@ -69,11 +72,7 @@ public class GameAudio : MonoBehaviour
             audioSource.pitch = Random.Range(1.0f - pitchRandomness, 1.0f + pitchRandomness);
         }
         // Play Audio
-        if (isPaused) {
-            // After Pause, Play resumes the paused playback and ignores the delay, even though the
-            // clip was just reassigned.
-            audioSource.UnPause();
-        } else if (delay > 0.0f) {
+        if (delay > 0.0f) {
             audioSource.PlayDelayed(delay);
         } else {
             audioSource.Play();

@@ -320,6 +320,7 @@ public class GameManager : MonoBehaviour
         usedContinue            = false;
         watchedAdToContinue     = false;
         carrotsPurchased        = 0;
+        carrotsSpentOnContinues = 0;
         carrotsGainedFromVideoAds = 0;
 
         PlayerDataManager.RoundsPlayed++;

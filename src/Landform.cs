@@ -222,12 +222,11 @@ public abstract class Landform
     /// <param name="offset"> The number by which the index of the reference platform must be increased. </param>
     public GameObject GetPlatformRelativeToThisPlatform(GameObject referencePlatform, int offset)
     {
-        // An unknown reference platform gives index -1, so the result is counted from the start of
-        // the list.
+        // An unknown reference platform gives index -1, and then null.
         int referencePlatformIndex = platforms.FindIndex(platformToFind => platformToFind == referencePlatform);
         int platformFinalIndex = referencePlatformIndex + offset;
 
-        if (platformFinalIndex >= 0 && platformFinalIndex < platforms.Count)
+        if (referencePlatformIndex >= 0 && platformFinalIndex >= 0 && platformFinalIndex < platforms.Count)
         {
             return platforms[platformFinalIndex];
         }

@@ -487,10 +487,11 @@ public class Mountain : Landform {
         float decorationPadding = 0.75f;
         bool willDecorateLeftHalf = true;
 
-        // If either half gets no decoration, its bound stays −1 and the midpoint no longer falls
-        // inside the gap.
-        float lowerBoundOfClearing = -1f;
-        float upperBoundOfClearing = -1f;
+        // A half with no decoration leaves its edge as the bound: the walk's start on the left, the
+        // platform's right edge on the right. NaN marks the right bound as not found yet, since x
+        // can be negative.
+        float lowerBoundOfClearing = decorationWalkerX;
+        float upperBoundOfClearing = float.NaN;
         while (decorationWalkerX < hardStopDecorationWalkerX - decorationPadding) {
             if (UnityEngine.Random.Range(0f, 1f) <= 0.5f) {
                 // DECORATION_OFFSET_FROM_EDGES (0.2) serves here as a probability. This gives
@@ -503,7 +504,7 @@ public class Mountain : Landform {
                     decorationWalkerX += Landform.BUSH_WIDTH;
                     if (willDecorateLeftHalf)
                         lowerBoundOfClearing = decorationWalkerX;
-                    else if (upperBoundOfClearing < 0f)
+                    else if (float.IsNaN(upperBoundOfClearing))
                         upperBoundOfClearing = decorationWalkerX - Landform.BUSH_WIDTH;
                 } else if (UnityEngine.Random.Range(0f, 1f) <= 0.5f && decorationWalkerX + Landform.GRASS1_WIDTH + decorationPadding < hardStopDecorationWalkerX) {
                     GameObject grass1 = PoolManager.Instance.GetPoolableObject(PoolableObjectId.Grass1);
@@ -526,7 +527,7 @@ public class Mountain : Landform {
                     decorationWalkerX += Landform.GRASS1_WIDTH;
                     if (willDecorateLeftHalf)
                         lowerBoundOfClearing = decorationWalkerX;
-                    else if (upperBoundOfClearing < 0f)
+                    else if (float.IsNaN(upperBoundOfClearing))
                         upperBoundOfClearing = decorationWalkerX - Landform.GRASS1_WIDTH;
                 } else {
                     if (decorationWalkerX + Landform.GRASS2_WIDTH + decorationPadding < hardStopDecorationWalkerX) {
@@ -547,7 +548,7 @@ public class Mountain : Landform {
                         decorationWalkerX += Landform.GRASS2_WIDTH;
                         if (willDecorateLeftHalf)
                             lowerBoundOfClearing = decorationWalkerX;
-                        else if (upperBoundOfClearing < 0f)
+                        else if (float.IsNaN(upperBoundOfClearing))
                             upperBoundOfClearing = decorationWalkerX - Landform.GRASS2_WIDTH;
                     }
                 }
@@ -567,6 +568,8 @@ public class Mountain : Landform {
             }
         }
 
+        if (float.IsNaN(upperBoundOfClearing))
+            upperBoundOfClearing = upperRightCorner.x;
         clearingCenter = (lowerBoundOfClearing + upperBoundOfClearing) * 0.5f;
     }
 

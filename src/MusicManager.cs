@@ -150,6 +150,11 @@ public class MusicManager : MonoBehaviour
     public void SetMusicPitch(MusicAudioId id, float pitch)
     {
         var music = GetMusicAudio(id);
+        if (music == null)
+        {
+            return;
+        }
+
         music.SetPitch(pitch);
     }
     #endregion

@@ -656,8 +656,8 @@ public class WorldManager : MonoBehaviour
         }
 
         // The first mountain after the tutorial hill scores a flat 1 per hop, whatever the
-        // platform counts.
-        if (landforms.Count >= 2 && landforms[landforms.Count - 2] is Hill && CurrentLandformInPlay is Mountain)
+        // platform counts, also once the next mountain has been generated.
+        if (ArrayIndexOfCurrentLandformInPlay >= 1 && landforms[ArrayIndexOfCurrentLandformInPlay - 1] is Hill && CurrentLandformInPlay is Mountain)
         {
             isSuperHop = false;
             return 1;
@@ -707,7 +707,7 @@ public class WorldManager : MonoBehaviour
         {
             // The index is clamped to the last landform, so landing beyond the generated list
             // stays on the last one.
-            ArrayIndexOfCurrentLandformInPlay = Mathf.Clamp(++ArrayIndexOfCurrentLandformInPlay, 0, landforms.Count - 1);
+            ArrayIndexOfCurrentLandformInPlay = Mathf.Clamp(ArrayIndexOfCurrentLandformInPlay + 1, 0, landforms.Count - 1);
             OnNewLandformInPlay();
         }
 

@@ -5,7 +5,8 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// The world's helpers as WorldManager calls them: the terrain pools and the terrain meshes.
+/// The world's helpers as WorldManager calls them: the terrain pools, the terrain meshes and the
+/// decorations.
 /// </summary>
 public class WorldTests : GameTest
 {
@@ -55,5 +56,23 @@ public class WorldTests : GameTest
         float peakTop = Landform.GetCornerOfPlatform(mountain.PeakPlatform, PlatformCorner.UpperLeft).y;
         Assert.Equal(peakTop, mountain.Meshes[0].Single().vertices.Max(v => v.y), 3);
         Assert.Equal(5, world.terrainContainer.GetComponentsInChildren<MeshFilter>().Length);
+    }
+
+    [Fact]
+    public void APropStandsInTheClearingBetweenItsFlatsDecorations()
+    {
+        TestGame.Start();
+        WorldManager world = WorldManager.Instance;
+        // A first mountain, left of x 0, with a prop on a flat whose right half holds several plants.
+        Random.InitState(5);
+        world.Reset();
+        world.GenerateMountain(false);
+        Landform mountain = world.Landforms[0];
+        List<GameObject> plants = mountain.Bushes.Concat(mountain.Grass1s).Concat(mountain.Grass2s).ToList();
+
+        Assert.NotEmpty(mountain.Props);
+        // The clearing spans at least the 0.75 kept free on each side of the flat's middle.
+        foreach (GameObject prop in mountain.Props)
+            Assert.All(plants, plant => Assert.True(System.Math.Abs(plant.transform.position.x - prop.transform.position.x) > 0.75f));
     }
 }
