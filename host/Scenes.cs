@@ -139,8 +139,8 @@ namespace Host
         {
             GameObject go = Obj("PlayerController", null, typeof(PlayerController));
             go.transform.position = new Vector3(-6f, 0.471f, 0f);
-            // One Bunny per BunnyId, in the enum's order, which BunniesManager.ToggleBunny assumes, up
-            // to CACTUSBUNNY: the last three ids have no name in the game's dictionary.
+            // One Bunny per BunnyId, in the enum's order (the order BunniesManager.ToggleBunny steps
+            // in), up to CACTUSBUNNY: the last three ids have no name in the game's dictionary.
             var roster = new List<Bunny>();
             foreach (BunnyId id in Enum.GetValues(typeof(BunnyId)))
                 if (id <= BunnyId.CACTUSBUNNY)
