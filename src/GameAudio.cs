@@ -77,7 +77,6 @@ public class GameAudio : MonoBehaviour
         } else {
             audioSource.Play();
         }
-        isPaused = false;
     }
 
     public void Pause()
