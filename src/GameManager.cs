@@ -538,7 +538,7 @@ public class GameManager : MonoBehaviour
         if (!DebugOptions.DisableBingo && !IsMultiplayerActive && BingoSystemController.instance.IsBingoAvailable)
         {
             // Check To See if Final Score Completed Any Bingo Objectives. If so, the UIManager will be set to Show the Bingo UI and it will return true.
-            isBingoPopupShowing = BingoSystemController.instance.CheckForNewMatches(player.SelectedBunny.bunnyId, player.Score, WorldManager.Instance.CurrentMountainInPlay.Index, carrotsCollected, player.NumHops, player.NumSuperHops);
+            isBingoPopupShowing = BingoSystemController.instance.CheckForNewMatches(player.SelectedBunny.bunnyId, player.Score, WorldManager.Instance.CurrentMountainInPlay.Index + 1, carrotsCollected, player.NumHops, player.NumSuperHops);
         }
 
         // Game Over Popup UI

@@ -23,9 +23,9 @@ public class ShopJobTests : GameTest
     public void ARoundsResultsStampTheTilesTheyMeetAndTheCardIsSaved()
     {
         // On mountain 3 (index 2) a hop scores 3: tiles 0, 1 and 5 ask no more than that (points,
-        // mountain index, hops), tiles 2, 3 and 4 one more.
-        BingoCard card = TestGame.Card(new BingoTile(null, BingoCondition.Points, 3), new BingoTile(null, BingoCondition.Mountain, 2),
-            new BingoTile(null, BingoCondition.Points, 4), new BingoTile(null, BingoCondition.Mountain, 3),
+        // the mountain's sign, hops), tiles 2, 3 and 4 one more.
+        BingoCard card = TestGame.Card(new BingoTile(null, BingoCondition.Points, 3), new BingoTile(null, BingoCondition.Mountain, 3),
+            new BingoTile(null, BingoCondition.Points, 4), new BingoTile(null, BingoCondition.Mountain, 4),
             new BingoTile(null, BingoCondition.Hops, 2), new BingoTile(null, BingoCondition.Hops, 1));
         bool[] expected = { true, true, false, false, false, true, false, false, false };
         TestBunny.StartRound(() =>
