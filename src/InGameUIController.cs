@@ -91,9 +91,18 @@ public class InGameUIController : MonoBehaviour, IUIController
     /// </summary>
     public void OnBackClick()
     {
-        // close popup
+        // close popup as its own button does: the tip resumes the game, the continue popup ends
+        // the round, and the get-carrots popup and the carrot shop (whose close buttons do the
+        // same) return to the continue popup
         if (isPopupActive == true)
-            HidePopup();
+        {
+            if (popups[0].gameObject.activeSelf)
+                OnCancelContinue();
+            else if (popups[2].gameObject.activeSelf)
+                CloseFirstDeathPopup();
+            else
+                OnCloseGetCarrotsPopup();
+        }
         // resume game
         else if (GameManager.Instance.isPaused)
             OnResumeClick();
@@ -425,6 +434,7 @@ public class InGameUIController : MonoBehaviour, IUIController
                 // Only a finished ad grants the continue; failed or skipped ads leave the popup
                 // open with the timer stopped.
                 GameManager.Instance.Continue(true);
+                carrotsText.text = "+" + GameManager.Instance.carrotsCollected;
                 HidePopup();
 
                 // send an analytics event

@@ -112,7 +112,7 @@ public class RoundJobTests : GameTest
         PlayerDataManager.Instance.Carrots = 99;
         InGame.OnBuyContinueClick();
         Assert.True(InGame.getCarrotsPopup.gameObject.activeSelf);
-        InGame.OnCloseGetCarrotsPopup();
+        TestGame.Press(KeyCode.Escape);
         Engine.RunSeconds(7f);
         Assert.True(InGame.continuePopup.gameObject.activeSelf);
 
@@ -144,11 +144,12 @@ public class RoundJobTests : GameTest
         Advertisement.SetNextResult(ShowResult.Finished);
         InGame.OnWatchVideoClick();
         Assert.False(bunny.Lost);
+        Assert.Equal("+" + GameManager.Instance.carrotsCollected, InGame.carrotsText.text);
 
-        // Only a paid continue is left. Declined, the round earned what it collected.
+        // Only a paid continue is left. Declined with back, the round earned what it collected.
         HitTheSlope();
         Assert.False(InGame.videoAdButtons[0].activeSelf);
-        InGame.OnCancelContinue();
+        TestGame.Press(KeyCode.Escape);
         Assert.Equal("+" + GameManager.Instance.carrotsCollected, UIManager.Instance.gameOverUI.carrotsText.text);
     }
 

@@ -47,11 +47,12 @@ public class RoundTests : GameTest
         Assert.True(bunny.Lost);
         Assert.False(bunny.isControllable);
 
-        // GameManager.OnDeath on the first mountain: the one-time tip, then a free revive.
+        // GameManager.OnDeath on the first mountain: the one-time tip, which back closes as its
+        // button does, then a free revive.
         Engine.RunSeconds(1f);
         Assert.True(PlayerDataManager.Instance.ShowedFirstDeathPopup);
-        UIManager.Instance.inGameUI.CloseFirstDeathPopup();
-        Engine.RunSeconds(2f);
+        TestGame.Press(KeyCode.Escape);
+        Engine.RunSeconds(1f);
         Assert.False(bunny.Lost);
         Assert.True(bunny.isControllable);
         Assert.Same(stoodOn, TestBunny.FlatUnderBunny());
