@@ -43,12 +43,12 @@ public class Cliff : Landform
 
       // Each platform is placed by the corner given against the anchor, so the left wall and top
       // platform both end at leftAnchor.
-      GeneratePlatform(20, 90, leftAnchor, PlatformCorner.UpperRight); // LeftWall.
+      GeneratePlatform(WALL_LENGTH, WALL_ANGLE, leftAnchor, PlatformCorner.UpperRight); // LeftWall.
       GeneratePlatform(30, 0, leftAnchor, PlatformCorner.UpperRight); // TopPlatform.
       GeneratePlatform(STARTING_PLATFORM_LENGTH, 0, leftAnchor, PlatformCorner.UpperLeft); // StartingSlopeTail.
       // The right wall hangs from the upper right corner of the tail, so it must be generated last
       // among the platforms.
-      GeneratePlatform(20, -90, Landform.GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft); // RightWall.
+      GeneratePlatform(WALL_LENGTH, -WALL_ANGLE, Landform.GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft); // RightWall.
 
       Illustrate(async);
 

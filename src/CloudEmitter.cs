@@ -59,10 +59,10 @@ public class CloudEmitter : MonoBehaviour
       CloudController emittedCloudController = cloudPool[cloudPoolIndex];
 
       // Attributes.
-      Vector3 randomizedAngle = Vector3.up * Random.Range(-positionRandomMargin, positionRandomMargin);
+      Vector3 randomizedVerticalOffset = Vector3.up * Random.Range(-positionRandomMargin, positionRandomMargin);
       // The same vertical offset goes to start and end so each cloud travels horizontally.
-      Vector3 randomizedStartPosition = averageStartPosition + randomizedAngle;
-      Vector3 randomizedEndPosition =  averageEndPosition + randomizedAngle;
+      Vector3 randomizedStartPosition = averageStartPosition + randomizedVerticalOffset;
+      Vector3 randomizedEndPosition =  averageEndPosition + randomizedVerticalOffset;
       // One random factor scales all three axes uniformly.
       Vector3 randomizedScale = averageScale + averageScale * Random.Range(-scaleRandomFactor, scaleRandomFactor);
       float randomizedSpeed = averageCloudSpeed + averageCloudSpeed * Random.Range(-speedRandomFactor, speedRandomFactor);

@@ -36,12 +36,12 @@ public class Hill : Landform
 		}
 
 		// The Hill's platforms are generated in Counter Clockwise order
-		GeneratePlatform(20, 90f, leftAnchor, PlatformCorner.UpperRight);
+		GeneratePlatform(WALL_LENGTH, WALL_ANGLE, leftAnchor, PlatformCorner.UpperRight);
 		// The slopes are +50 and -50 degrees, so the hill is mirrored around the peak.
 		GeneratePlatform(SLOPED_PLATFORMS_LENGTH, SLOPED_PLATFORMS_ANGLE, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
 		GeneratePlatform(PEAK_PLATFORM_LENGTH, 0, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
-		GeneratePlatform(SLOPED_PLATFORMS_LENGTH, -50f, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
-		GeneratePlatform(20, -90f, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
+		GeneratePlatform(SLOPED_PLATFORMS_LENGTH, -SLOPED_PLATFORMS_ANGLE, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
+		GeneratePlatform(WALL_LENGTH, -WALL_ANGLE, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
 		// One carrot is always placed on the peak.
 		PlantCarrot(PeakPlatform, false);
 

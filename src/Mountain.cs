@@ -252,14 +252,14 @@ public class Mountain : Landform {
         if ((IsFirstMountain) && !GameManager.Instance.IsTutorialActive) {
             // The wall is anchored by its upper-right corner at leftAnchor. The next platform
             // starts at that same point with its upper-left corner.
-            GeneratePlatform(20f, 90f, leftAnchor, PlatformCorner.UpperRight);
+            GeneratePlatform(WALL_LENGTH, WALL_ANGLE, leftAnchor, PlatformCorner.UpperRight);
 
-            GameObject bunnyStartingPlatform = GeneratePlatform(30f, 0f, leftAnchor, PlatformCorner.UpperLeft);
+            GameObject bunnyStartingPlatform = GeneratePlatform(BUNNY_STARTING_PLATFORM_LENGTH, 0f, leftAnchor, PlatformCorner.UpperLeft);
             DecorateBunnyStartingPlatform(bunnyStartingPlatform);
 
             GeneratePlatform(4.25f, 0f, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
         } else {
-            GeneratePlatform(20f, 90f, leftAnchor, PlatformCorner.UpperRight);
+            GeneratePlatform(WALL_LENGTH, WALL_ANGLE, leftAnchor, PlatformCorner.UpperRight);
             GeneratePlatform(GetRandomWaterfallPlatformLength(), 0f, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
         }
 
@@ -291,12 +291,12 @@ public class Mountain : Landform {
         grass2_1.transform.position = decorationOffsetFromSign;
         signGrassDecorations.Add(grass2_1);
 
-        GameObject grass1_h = PoolManager.Instance.GetPoolableObject(PoolableObjectId.Grass1);
-        grass1s.Add(grass1_h);
+        GameObject grass1_1 = PoolManager.Instance.GetPoolableObject(PoolableObjectId.Grass1);
+        grass1s.Add(grass1_1);
         decorationOffsetFromSign = offsetFromPlatform + MOUNTAIN_SIGN_GRASS_OFFSET_3;
         decorationOffsetFromSign.z = WorldManager.Instance.terrainContainer.transform.position.z;
-        grass1_h.transform.position = decorationOffsetFromSign;
-        signGrassDecorations.Add(grass1_h);
+        grass1_1.transform.position = decorationOffsetFromSign;
+        signGrassDecorations.Add(grass1_1);
 
         GameObject grass2_2 = PoolManager.Instance.GetPoolableObject(PoolableObjectId.Grass2);
         grass2s.Add(grass2_2);
@@ -404,7 +404,7 @@ public class Mountain : Landform {
 
     private void GenerateTail() {
         GeneratePlatform(GetRandomWaterfallPlatformLength(), 0f, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
-        GeneratePlatform(20f, -90f, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
+        GeneratePlatform(WALL_LENGTH, -WALL_ANGLE, GetCornerOfPlatform(LastGeneratedPlatform, PlatformCorner.UpperRight), PlatformCorner.UpperLeft);
 
         // Only the closing wall is untagged. The tail flat keeps its tag.
         LastGeneratedPlatform.tag = "Untagged"; // Last platform should not be collidable
@@ -783,15 +783,15 @@ public class Mountain : Landform {
                 case 3: return 4.0f + 1.5f * Mathf.Pow(UnityEngine.Random.value, 2f);
                 case 4: return 3.7f + 1.7f * Mathf.Pow(UnityEngine.Random.value, 1.33f);
                 case 5: return 3.5f + 1.6f * Mathf.Pow(UnityEngine.Random.value, 2f);
-                case 6: return 3.3f + (float)0.6 * Mathf.Pow(UnityEngine.Random.value, 0.8f);
-                case 7: return 3.0f + (float)0.5 * Mathf.Pow(UnityEngine.Random.value, 1f);
-                case 8: return 2.75f + (float)0.45 * Mathf.Pow(UnityEngine.Random.value, 1.2f);
+                case 6: return 3.3f + 0.6f * Mathf.Pow(UnityEngine.Random.value, 0.8f);
+                case 7: return 3.0f + 0.5f * Mathf.Pow(UnityEngine.Random.value, 1f);
+                case 8: return 2.75f + 0.45f * Mathf.Pow(UnityEngine.Random.value, 1.2f);
                 default: return UnityEngine.Random.Range(3.4f, 5f);
             }
         }
 
         // From index 9 onward, flats run 2.5 to 3.5, and u³ keeps most of them near 2.5.
-        return (float)2.50 + (float)1 * Mathf.Pow(UnityEngine.Random.value, 3);
+        return 2.50f + 1f * Mathf.Pow(UnityEngine.Random.value, 3);
     }
 
     private float GetRandomWaterfallPlatformLength() {
@@ -821,7 +821,7 @@ public class Mountain : Landform {
         dirtPatchDepth += UnityEngine.Random.Range(0, 0.1f);
 
         RaycastHit2D[] raycastResults = new RaycastHit2D[1];
-        LayerMask layerMask = (UnityEngine.LayerMask)UnityEngine.LayerMask.GetMask("Ground");
+        LayerMask layerMask = LayerMask.GetMask("Ground");
         float currentX = startX;
         bool isDecoratingToTheLeftOfPeak = true;
         float effectiveMinPairDistance = (ThemeManager.Instance.CurrentTheme.Id != ThemeId.MoneyGod) ? MIN_DIRT_PATCH_PAIR_DISTANCE : 0.75f;
@@ -846,7 +846,7 @@ public class Mountain : Landform {
             // becomes 2.8 straight down.
             dirtPatchOffset /= Mathf.Cos(GetCorrectedAngleOfSegment(raycastResults[0].collider.gameObject) * Mathf.Deg2Rad);
 
-            Vector3 dirtPatchCenter = (Vector2)raycastResults[0].point;
+            Vector3 dirtPatchCenter = raycastResults[0].point;
             dirtPatchCenter.x += dirtPatchOffset.x;
             dirtPatchCenter.y += dirtPatchOffset.y;
             dirtPatchCenter.z = WorldManager.Instance.smallDirtPatchPrefab.transform.position.z;
@@ -859,7 +859,7 @@ public class Mountain : Landform {
                 float dirtPatchPairDistance = UnityEngine.Random.Range(effectiveMinPairDistance, MAX_DIRT_PATCH_PAIR_DISTANCE);
                 bool firstPatchInPairAndIsBig = UnityEngine.Random.value < 0.5f;
 
-                Vector3 dirtPatchOffsetFromDirtPatchCenter = (Vector2)Vector2.right;
+                Vector3 dirtPatchOffsetFromDirtPatchCenter = Vector2.right;
                 dirtPatchOffsetFromDirtPatchCenter *= dirtPatchPairDistance / 2f;
                 dirtPatchOffsetFromDirtPatchCenter = MathUtils.RotateVectorIn2D(dirtPatchOffsetFromDirtPatchCenter, dirtPatchPairAngle * Mathf.Deg2Rad);
 
@@ -945,7 +945,7 @@ public class Mountain : Landform {
                         smallDirtPatchRotation = UnityEngine.Random.Range(0, 4) * 90;
                     }
 
-                    Vector3 dirtPatchOffsetFromDirtPatchCenter = (Vector2)Vector2.right;
+                    Vector3 dirtPatchOffsetFromDirtPatchCenter = Vector2.right;
                     dirtPatchOffsetFromDirtPatchCenter *= dirtPatchPairDistance / 2f;
                     dirtPatchOffsetFromDirtPatchCenter = MathUtils.RotateVectorIn2D(dirtPatchOffsetFromDirtPatchCenter, dirtPatchPairAngle * Mathf.Deg2Rad);
 
@@ -983,7 +983,7 @@ public class Mountain : Landform {
                     // Swapping sizes mirrors the right pair against the left one.
                     firstPatchInPairAndIsBig = !firstPatchInPairAndIsBig;
 
-                    dirtPatchOffsetFromDirtPatchCenter = (Vector2)Vector2.right;
+                    dirtPatchOffsetFromDirtPatchCenter = Vector2.right;
                     dirtPatchOffsetFromDirtPatchCenter *= dirtPatchPairDistance / 2f;
                     dirtPatchOffsetFromDirtPatchCenter = MathUtils.RotateVectorIn2D(dirtPatchOffsetFromDirtPatchCenter, dirtPatchPairAngle * Mathf.Deg2Rad);
 
@@ -1049,7 +1049,7 @@ public class Mountain : Landform {
                 float dirtPatchPairDistance = UnityEngine.Random.Range(effectiveMinPairDistance, MAX_DIRT_PATCH_PAIR_DISTANCE);
                 bool firstPatchInPairAndIsBig = UnityEngine.Random.value < 0.5f;
 
-                Vector3 dirtPatchOffsetFromDirtPatchCenter = (Vector2)Vector2.right;
+                Vector3 dirtPatchOffsetFromDirtPatchCenter = Vector2.right;
                 dirtPatchOffsetFromDirtPatchCenter *= dirtPatchPairDistance / 2f;
                 dirtPatchOffsetFromDirtPatchCenter = MathUtils.RotateVectorIn2D(dirtPatchOffsetFromDirtPatchCenter, dirtPatchPairAngle * Mathf.Deg2Rad);
 

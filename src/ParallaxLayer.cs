@@ -35,24 +35,24 @@ public class ParallaxLayer : MonoBehaviour {
 
         // -- Position sprites -- //
         SpriteRenderer firstSpriteRenderer = spriteRenderers[0];
-        // Despite the "HalfWidth" names, these hold full widths. cumulativeDistance is the right
-        // edge of the last placed sprite, taking each position as the sprite's centre.
-        float firstSpriteHalfWidth = spriteWidths[0];
+        // cumulativeDistance is the right edge of the last placed sprite, taking each position as
+        // the sprite's centre.
+        float firstSpriteWidth = spriteWidths[0];
 
         Vector3 position = firstSpriteRenderer.transform.position;
-        float cumulativeDistance = position.x + firstSpriteHalfWidth / 2;
+        float cumulativeDistance = position.x + firstSpriteWidth / 2;
 
         for (int i = 1; i < spriteRenderers.Length; i++) {
             SpriteRenderer currentSpriteRenderer = spriteRenderers[i];
-            float spriteHalfWidth = spriteWidths[i];
+            float spriteWidth = spriteWidths[i];
 
             Vector3 newPosition = currentSpriteRenderer.transform.position;
             // Example: first sprite at x=0 with width 4 gives an edge of 2. A width-6 sprite is
             // then centred at 2 + 3 − 0.05 = 4.95, a 0.05 overlap that hides seams.
-            newPosition.x = cumulativeDistance + spriteHalfWidth / 2 - 0.05f;
+            newPosition.x = cumulativeDistance + spriteWidth / 2 - 0.05f;
             currentSpriteRenderer.transform.position = newPosition;
 
-            cumulativeDistance += spriteHalfWidth;
+            cumulativeDistance += spriteWidth;
         }
 
         // -- Cache ordinate so that we don't go beyond the initial ordinate -- //
