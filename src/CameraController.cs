@@ -35,7 +35,7 @@ public class CameraController : MonoBehaviour {
     /// Fraction 0..1 of extra zoom-out at the current peak. It is recomputed per mountain and is 0
     /// on cliffs and hills.
     /// </summary>
-    private float PEAK_ZOOM_OUT_LEVEL;
+    private float peakZoomOutLevel;
     private const float PEAK_ZOOM_OUT_THRESHOLD = 15.0f;
 
     /// <summary>
@@ -464,7 +464,7 @@ public class CameraController : MonoBehaviour {
 
     public void OnNewMountainInPlay(Landform newMountain) {
         if (newMountain is Cliff || newMountain is Hill) {
-            PEAK_ZOOM_OUT_LEVEL = 0.0f;
+            peakZoomOutLevel = 0.0f;
             return;
         }
 
@@ -482,13 +482,11 @@ public class CameraController : MonoBehaviour {
 
         // Example: with an initial size of 10 and an estimate of 15, the level is 0.5, so the
         // camera zooms out up to 50% at the peak.
-        PEAK_ZOOM_OUT_LEVEL = Mathf.Clamp01((peakZoomOutApproximation - INITIAL_ORTHOGRAPHIC_SIZE) / INITIAL_ORTHOGRAPHIC_SIZE);
+        peakZoomOutLevel = Mathf.Clamp01((peakZoomOutApproximation - INITIAL_ORTHOGRAPHIC_SIZE) / INITIAL_ORTHOGRAPHIC_SIZE);
     }
 
     private bool ReachedPanTarget() {
-        Vector3 oldPosition = transform.position;
-        float dss = MathUtils.GetSquaredDistance(transform.position, panTarget);
-        return dss <= PAN_SQUARE_DISTANCE_THRESHOLD;
+        return MathUtils.GetSquaredDistance(transform.position, panTarget) <= PAN_SQUARE_DISTANCE_THRESHOLD;
     }
 
     private void UpdateZoomLevel(bool lerpPanValues) {
@@ -507,7 +505,7 @@ public class CameraController : MonoBehaviour {
         // Example: 7.5 units from the peak gives a multiplier of 0.5. From 15 units away there is
         // no peak zoom at all.
         float zoomMultiplier = Mathf.Clamp(1 - distanceFromPeakPositionX / PEAK_ZOOM_OUT_THRESHOLD, 0.0f, 1.0f);
-        return INITIAL_ORTHOGRAPHIC_SIZE * (1.0f + zoomMultiplier * PEAK_ZOOM_OUT_LEVEL);
+        return INITIAL_ORTHOGRAPHIC_SIZE * (1.0f + zoomMultiplier * peakZoomOutLevel);
     }
 
     private void PanParallaxLayers(Vector3 distanceVector, float verticalPanningCoefficient = 0.67f) {

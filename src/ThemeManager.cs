@@ -238,11 +238,11 @@ public class ThemeManager : MonoBehaviour
         // so the database must hold at least one theme or this throws.
         currentTheme = themes[0];
 
-        int bunnyThemeNumber = (int)bunny.ThemeId;
+        ThemeId bunnyThemeId = bunny.ThemeId;
 
         for (int i = 0; i < themes.Length; i++)
         {
-            if ((int)themes[i].Id == bunnyThemeNumber)
+            if (themes[i].Id == bunnyThemeId)
             {
                 currentTheme = themes[i];
                 break;

@@ -39,8 +39,8 @@ public class ThemePrefabController : MonoBehaviour
 
         for (int i = 0; i < 5; i++)
         {
-            GameObject gameObject = hillsTransform.GetChild(i).gameObject;
-            MeshFilter meshFilter = gameObject.GetComponent<MeshFilter>();
+            GameObject hillObject = hillsTransform.GetChild(i).gameObject;
+            MeshFilter meshFilter = hillObject.GetComponent<MeshFilter>();
             // Clones the shared mesh so vertex colours written later don't alter the mesh asset or
             // other users of it.
             Mesh newMesh = Instantiate(meshFilter.sharedMesh);

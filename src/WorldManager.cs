@@ -81,7 +81,7 @@ public class WorldManager : MonoBehaviour
 
 
     // PRIVATE VARIABLES
-    bool IsHeadStartActivated;
+    bool isHeadStartActivated;
     int multiplierOffset;
     int _arrayIndexOfCurrentLandformInPlay;
     public int ArrayIndexOfCurrentLandformInPlay
@@ -205,7 +205,7 @@ public class WorldManager : MonoBehaviour
         multiplierOffset = 0;
         currentMountainInPlay = null;
 
-        IsHeadStartActivated = false;
+        isHeadStartActivated = false;
 
         // DestroyImmediate removes the old container in the same frame, so the new one named
         // "TerrainContainer" never coexists with it. Pooled objects are reset first so they are
@@ -310,8 +310,8 @@ public class WorldManager : MonoBehaviour
         grass2Prefab.GetComponent<SpriteRenderer>().color = currentTheme.SecondTerrainColor;
         bigCarrotBase.GetComponent<SpriteRenderer>().color = currentTheme.SecondTerrainColor;
 
-        SpriteRenderer bigDirtPatchSprite = bigDirtPatchPrefab.GetComponent<SpriteRenderer>();
-        SpriteRenderer smallDirtPatchSprite = smallDirtPatchPrefab.GetComponent<SpriteRenderer>();
+        SpriteRenderer bigDirtPatchRenderer = bigDirtPatchPrefab.GetComponent<SpriteRenderer>();
+        SpriteRenderer smallDirtPatchRenderer = smallDirtPatchPrefab.GetComponent<SpriteRenderer>();
 
         // carrot currency icon
         if (BunniesManager.Instance.SelectedBunnyId == BunniesManager.BunnyId.CHINESEPRINCESSBUNNY)
@@ -383,8 +383,8 @@ public class WorldManager : MonoBehaviour
             bigDirtPatchPrefab.GetComponent<SpriteRenderer>().sprite = ThemeManager.Instance.bigGem;
             smallDirtPatchPrefab.GetComponent<SpriteRenderer>().sprite = ThemeManager.Instance.smallGem;
 
-            bigDirtPatchSprite.color = Color.white;
-            smallDirtPatchSprite.color = Color.white;
+            bigDirtPatchRenderer.color = Color.white;
+            smallDirtPatchRenderer.color = Color.white;
 
                      fireworks1.SetActive(true);
             fireworks2.SetActive(true);
@@ -397,8 +397,8 @@ public class WorldManager : MonoBehaviour
             smallDirtPatchPrefab.GetComponent<SpriteRenderer>().sprite = ThemeManager.Instance.smallDirtPatchSprite;
 
 
-            bigDirtPatchSprite.color = currentTheme.FourthTerrainColor;
-            smallDirtPatchSprite.color = currentTheme.FourthTerrainColor;
+            bigDirtPatchRenderer.color = currentTheme.FourthTerrainColor;
+            smallDirtPatchRenderer.color = currentTheme.FourthTerrainColor;
 
             fireworks1.SetActive(false);
             fireworks2.SetActive(false);
@@ -567,7 +567,7 @@ public class WorldManager : MonoBehaviour
     {
         List<GameObject> platformsOnThisLandform = CurrentLandformInPlay.Platforms;
 
-        // If the platform is on another landform, change iterationList accordingly
+        // If the platform is on another landform, change platformsOnThisLandform accordingly
         if (!platformsOnThisLandform.Contains(basePlatform))
         {
             // A platform not on the current landform is assumed to be on the next one. FindIndex
@@ -589,12 +589,12 @@ public class WorldManager : MonoBehaviour
     {
         // Checkpoints count two per mountain: index*2 at its start platform and index*2+1 at its
         // peak. Example: checkpoint 7 gives mountain 3.
-        int checkpoint = Mathf.FloorToInt(PlayerDataManager.Instance.Checkpoint / 2f);
-        if (!IsHeadStartActivated)
+        int checkpointMountain = Mathf.FloorToInt(PlayerDataManager.Instance.Checkpoint / 2f);
+        if (!isHeadStartActivated)
         {
             // The offset is one below the checkpoint mountain, so the generated mountain's index
             // is the checkpoint mountain itself.
-            multiplierOffset = checkpoint - 1;
+            multiplierOffset = checkpointMountain - 1;
             GenerateMountain(false, multiplierOffset + 1);
             currentMountainInPlay.PlantSpring();
 
@@ -606,7 +606,7 @@ public class WorldManager : MonoBehaviour
                 landforms[1].UprootBigCarrot();
             }
 
-            IsHeadStartActivated = true;
+            isHeadStartActivated = true;
             // Moves play onto the mountain just generated. This must come after GenerateMountain
             // so that OnNewLandformInPlay reads the new landform.
             ArrayIndexOfCurrentLandformInPlay++;
