@@ -35,7 +35,7 @@ public class AnalyticsManager : MonoBehaviour {
 				// would then fail on the method call.
 				GameObject go = GameObject.Find(typeof(AnalyticsManager).Name);
 				if (go != null) {
-					_instance = go.GetComponent<AnalyticsManager>() as AnalyticsManager;
+					_instance = go.GetComponent<AnalyticsManager>();
 				}
 			}
 			return _instance;

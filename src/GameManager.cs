@@ -391,7 +391,7 @@ public class GameManager : MonoBehaviour
     public void SetContinuePrice()
     {
         // The price doubles with each revive: 0 revives costs 100, 1 costs 200, 3 costs 800.
-        continuePrice = 100 * (int)Mathf.Pow(2.0f, (float)player.timesRevived);
+        continuePrice = 100 * (int)Mathf.Pow(2.0f, player.timesRevived);
     }
 
     public void OnTutorialEnded()

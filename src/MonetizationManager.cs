@@ -220,18 +220,18 @@ public class MonetizationManager : MonoBehaviour
 
     public void UnityAdsCallback(UnityEngine.Advertisements.ShowResult result)
     {
-        AdResult converter = AdResult.Failed;
+        AdResult adResult = AdResult.Failed;
 
         switch (result)
         {
             case UnityEngine.Advertisements.ShowResult.Finished:
-                converter = AdResult.Finished;
+                adResult = AdResult.Finished;
                 break;
             case UnityEngine.Advertisements.ShowResult.Failed:
-                converter = AdResult.Failed;
+                adResult = AdResult.Failed;
                 break;
             case UnityEngine.Advertisements.ShowResult.Skipped:
-                converter = AdResult.Skipped;
+                adResult = AdResult.Skipped;
                 break;
         }
 
@@ -241,7 +241,7 @@ public class MonetizationManager : MonoBehaviour
         AdCallback = null;
 
         if (callback != null)
-            callback(converter);
+            callback(adResult);
     }
 
     void SampleUnityAdsCallback(UnityEngine.Advertisements.ShowResult result)
