@@ -9,7 +9,7 @@ public class BingoSystemController : MonoBehaviour
 {
 	public static BingoSystemController instance;
 
-	public const int BINGO_COOLDOWN = 86400;
+	public const int BINGO_COOLDOWN = Constants.SECONDS_IN_A_DAY;
 	private const string BINGO_CARD_SAVE_PATH = "/bingo.txt";
 	private const float DELAY_TO_START_STAMPING = 1.333f;
 	private const float DELAY_BETWEEN_EVERY_STAMP = 0.5f;
@@ -102,17 +102,17 @@ public class BingoSystemController : MonoBehaviour
 
 			if(this.currentCard.IsCompleted)
 			{
-				int[] winningRow = this.currentCard.WinningCombination;
+				int[] winningCombination = this.currentCard.WinningCombination;
 				List<int> indicesInWinningCombinationMatchedNow = new List<int>(9);
 
 				{
 					for(int newIndicesIndex = 0; newIndicesIndex < indices.Length; newIndicesIndex++)
 					{
-						for(int winIndex = 0; winIndex < winningRow.Length; winIndex++)
+						for(int winIndex = 0; winIndex < winningCombination.Length; winIndex++)
 						{
-							if(indices[newIndicesIndex] == winningRow[winIndex])
+							if(indices[newIndicesIndex] == winningCombination[winIndex])
 							{
-								indicesInWinningCombinationMatchedNow.Add(winningRow[winIndex]);
+								indicesInWinningCombinationMatchedNow.Add(winningCombination[winIndex]);
 								break;
 							}
 						}
@@ -163,7 +163,7 @@ public class BingoSystemController : MonoBehaviour
 				yield return new WaitForSeconds(DELAY_BETWEEN_STAMP_ANIMATIONS);
 			}
 
-			yield return new WaitForSeconds(0.5f);
+			yield return new WaitForSeconds(DURATION_OF_STAMP_FLASHING);
 			BingoUIController.instance.PlayRewardAnimation();
 			this.currentCard.Reward.Claim();
 

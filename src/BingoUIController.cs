@@ -330,10 +330,10 @@ public class BingoUIController : MonoBehaviour, IUIController
                 {
                     if (LanguageManager.Instance.SystemLanguage == Language.ChineseSimplified || LanguageManager.Instance.SystemLanguage == Language.ChineseTraditional)
                     {
-                        string toReturnsS = LocalizationDictionary.Instance.GetLocalizedElement(LocalizableElementId.CollectCarrotsWith);
-                        string[] strings = toReturnsS.Split(new char[] { '_' });
-                        toReturnsS = strings[0] + BunniesManager.Instance.GetBunny(t.Bunny.Value).BunnyName + strings[1] + t.Value.Value + strings[2];
-                        return toReturnsS;
+                        string toReturn = LocalizationDictionary.Instance.GetLocalizedElement(LocalizableElementId.CollectCarrotsWith);
+                        string[] strings = toReturn.Split(new char[] { '_' });
+                        toReturn = strings[0] + BunniesManager.Instance.GetBunny(t.Bunny.Value).BunnyName + strings[1] + t.Value.Value + strings[2];
+                        return toReturn;
                     }
                     else
                     {
@@ -350,10 +350,10 @@ public class BingoUIController : MonoBehaviour, IUIController
                 {
                     if (LanguageManager.Instance.SystemLanguage == Language.ChineseSimplified || LanguageManager.Instance.SystemLanguage == Language.ChineseTraditional)
                     {
-                        string toReturnsH = LocalizationDictionary.Instance.GetLocalizedElement(LocalizableElementId.GetHopsWith);
-                        string[] strings = toReturnsH.Split(new char[] { '_' });
-                        toReturnsH = strings[0] + BunniesManager.Instance.GetBunny(t.Bunny.Value).BunnyName + strings[1] + t.Value.Value + strings[2];
-                        return toReturnsH;
+                        string toReturn = LocalizationDictionary.Instance.GetLocalizedElement(LocalizableElementId.GetHopsWith);
+                        string[] strings = toReturn.Split(new char[] { '_' });
+                        toReturn = strings[0] + BunniesManager.Instance.GetBunny(t.Bunny.Value).BunnyName + strings[1] + t.Value.Value + strings[2];
+                        return toReturn;
                     }
                     else
                     {
@@ -390,10 +390,10 @@ public class BingoUIController : MonoBehaviour, IUIController
                 {
                     if (LanguageManager.Instance.SystemLanguage == Language.ChineseSimplified || LanguageManager.Instance.SystemLanguage == Language.ChineseTraditional)
                     {
-                        string toReturnsPo = LocalizationDictionary.Instance.GetLocalizedElement(LocalizableElementId.GetPointsWith);
-                        string[] strings = toReturnsPo.Split(new char[] { '_' });
-                        toReturnsPo = strings[0] + BunniesManager.Instance.GetBunny(t.Bunny.Value).BunnyName + strings[1] + t.Value.Value + strings[2];
-                        return toReturnsPo;
+                        string toReturn = LocalizationDictionary.Instance.GetLocalizedElement(LocalizableElementId.GetPointsWith);
+                        string[] strings = toReturn.Split(new char[] { '_' });
+                        toReturn = strings[0] + BunniesManager.Instance.GetBunny(t.Bunny.Value).BunnyName + strings[1] + t.Value.Value + strings[2];
+                        return toReturn;
                     }
                     else
                     {

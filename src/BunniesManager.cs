@@ -154,8 +154,7 @@ public class BunniesManager : MonoBehaviour
             return null;
         }
 
-        Bunny skin = bunnies[index];
-        return skin;
+        return bunnies[index];
     }
 
     public void MuteBunnies()
@@ -245,7 +244,7 @@ public class BunniesManager : MonoBehaviour
 
     public int GetNumOwnedBunnies()
     {
-        int num = 0;
+        int numOwnedBunnies = 0;
 
         Array bunnyArray = System.Enum.GetValues(typeof(BunnyId));
         for (int i = 0; i < bunnyArray.Length; i++)
@@ -253,10 +252,10 @@ public class BunniesManager : MonoBehaviour
             BunnyId result = (BunnyId)bunnyArray.GetValue(i);
             if (PlayerDataManager.Instance.GetBunnyOwnership(result))
             {
-                num++;
+                numOwnedBunnies++;
             }
         }
 
-        return num;
+        return numOwnedBunnies;
     }
 }

@@ -102,13 +102,13 @@ public class BunniesUIController : MonoBehaviour, IUIController
             // screen left open keeps whatever state it had when Show ran.
             element.SetActive(MonetizationManager.noPromo);
         }
-        foreach (GameObject element3 in chineseNewYearElements)
+        foreach (GameObject element in chineseNewYearElements)
         {
-            element3.SetActive(MonetizationManager.isChineseNewYearPromo);
+            element.SetActive(MonetizationManager.isChineseNewYearPromo);
         }
-        foreach (GameObject element5 in easterElements)
+        foreach (GameObject element in easterElements)
         {
-            element5.SetActive(MonetizationManager.isEasterPromo);
+            element.SetActive(MonetizationManager.isEasterPromo);
         }
         // Pending triggers are cleared before a new one is set, so a queued Hide or ShowPopup
         // cannot fire after this Show.
