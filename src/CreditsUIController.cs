@@ -29,11 +29,11 @@ public class CreditsUIController : MonoBehaviour, IUIController
          LanguageManager.Instance.SystemLanguage == Language.ChineseTraditional)
       {
          // Invert languages.
-         int tempFontSize = velveZoText.fontSize;
-         int tempFontSize2 = developedByText.fontSize;
+         int velveZoFontSize = velveZoText.fontSize;
+         int developedByFontSize = developedByText.fontSize;
 
-         velveZoText.fontSize = tempFontSize2;
-         developedByText.fontSize = tempFontSize;
+         velveZoText.fontSize = developedByFontSize;
+         developedByText.fontSize = velveZoFontSize;
 
          developedByText.text = LocalizationDictionary.Instance.GetLocalizedElement(LocalizableElementId.By) +
                                 "VelveZo" +

@@ -46,8 +46,8 @@ public class GameAudio : MonoBehaviour
             {
                 // The integer overload excludes the upper bound, so any index from 0 to Length-1
                 // can be picked, including the same clip twice in a row.
-                int randomClip = Random.Range(0, audioClips.Length);
-                clip = audioClips[randomClip];
+                int randomClipIndex = Random.Range(0, audioClips.Length);
+                clip = audioClips[randomClipIndex];
             }
             else
             {

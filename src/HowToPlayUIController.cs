@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
-using ExtensionsModule;
 
 /// <summary>
 /// Manages the UI that shows the controls of the game when the player starts the game for the first time.

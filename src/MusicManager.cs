@@ -171,8 +171,7 @@ public class MusicManager : MonoBehaviour
             return null;
         }
 
-        MusicAudio music = musicList[index];
-        return music;
+        return musicList[index];
     }
     #endregion
 

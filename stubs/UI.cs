@@ -1,6 +1,6 @@
 // Stand-in for Unity UI (UnityEngine.UI): Text, Image, Button and ScrollRect keep their state and
 // draw nothing. The namespaces the game only names in a using (UnityEngine.UI.Extensions,
-// ExtensionsModule, UnityEngine.SocialPlatforms) hold one empty type each so the using resolves.
+// UnityEngine.SocialPlatforms) hold one empty type each so the using resolves.
 namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
@@ -31,13 +31,6 @@ namespace UnityEngine.UI
 }
 
 namespace UnityEngine.UI.Extensions
-{
-    internal static class Placeholder
-    {
-    }
-}
-
-namespace ExtensionsModule
 {
     internal static class Placeholder
     {
