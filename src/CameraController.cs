@@ -335,8 +335,8 @@ public class CameraController : MonoBehaviour {
             float panTargetOrthographicSize = CalculateOrthographicSizeAt(panTarget);
             // Example: if the target's size is 1.5 times the initial size, the multiplier is 0.5,
             // so half an extra offset is added. It is capped at one full extra offset.
-            float panTargetMultiplierY = Mathf.Clamp01((panTargetOrthographicSize - INITIAL_ORTHOGRAPHIC_SIZE) / INITIAL_ORTHOGRAPHIC_SIZE);
-            panTarget += (angleOfNextPlatform > 0.0f ? UphillOffset : DownhillOffset) * panTargetMultiplierY;
+            float extraOffsetMultiplier = Mathf.Clamp01((panTargetOrthographicSize - INITIAL_ORTHOGRAPHIC_SIZE) / INITIAL_ORTHOGRAPHIC_SIZE);
+            panTarget += (angleOfNextPlatform > 0.0f ? UphillOffset : DownhillOffset) * extraOffsetMultiplier;
 
             if (isPlatformPenultimate) {
                 panTarget.x = currentLandform.PeakPlatform.transform.position.x;

@@ -44,7 +44,7 @@ public class Cliff : Landform
       // Each platform is placed by the corner given against the anchor, so the left wall and top
       // platform both end at leftAnchor.
       GeneratePlatform(WALL_LENGTH, WALL_ANGLE, leftAnchor, PlatformCorner.UpperRight); // LeftWall.
-      GeneratePlatform(30, 0, leftAnchor, PlatformCorner.UpperRight); // TopPlatform.
+      GeneratePlatform(BUNNY_STARTING_PLATFORM_LENGTH, 0, leftAnchor, PlatformCorner.UpperRight); // TopPlatform.
       GeneratePlatform(STARTING_PLATFORM_LENGTH, 0, leftAnchor, PlatformCorner.UpperLeft); // StartingSlopeTail.
       // The right wall hangs from the upper right corner of the tail, so it must be generated last
       // among the platforms.

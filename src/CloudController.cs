@@ -62,12 +62,12 @@ public class CloudController : MonoBehaviour
    {
       // Step is waftSpeed units per FixedUpdate; with speed 0.05 at the default 50 Hz, a cloud
       // travels 2.5 units per second.
-      Vector3 wayOfFlight = (endPosition - startPosition).normalized;
-      transform.Translate(waftSpeed * wayOfFlight);
+      Vector3 direction = (endPosition - startPosition).normalized;
+      transform.Translate(waftSpeed * direction);
 
       // Only x is checked, so a path with zero horizontal travel never stops by itself.
-      if(wayOfFlight.x < 0 && transform.localPosition.x < endPosition.x
-         || wayOfFlight.x > 0 && transform.localPosition.x > endPosition.x)
+      if(direction.x < 0 && transform.localPosition.x < endPosition.x
+         || direction.x > 0 && transform.localPosition.x > endPosition.x)
       {
          StopWafting();
       }

@@ -717,24 +717,24 @@ public class WorldManager : MonoBehaviour
             // Checkpoint checker
             if (platform == CurrentLandformInPlay.StartingPlatform && !GameManager.Instance.IsMultiplayerActive)
             {
-                int higherIndexSoFar = PlayerDataManager.Instance.Checkpoint;
+                int savedCheckpoint = PlayerDataManager.Instance.Checkpoint;
                 // Start platforms record the even checkpoint. The flag is raised only the first
                 // time this mountain goes past the saved value.
-                int thisIndex = currentMountainInPlay.Index * 2;
-                if (thisIndex > higherIndexSoFar)
+                int startCheckpoint = currentMountainInPlay.Index * 2;
+                if (startCheckpoint > savedCheckpoint)
                 {
-                    PlayerDataManager.Instance.Checkpoint = thisIndex;
+                    PlayerDataManager.Instance.Checkpoint = startCheckpoint;
                     CurrentMountainInPlay.MountainSign.RaiseFlag();
                 }
             }
 
             if (platform == CurrentLandformInPlay.PeakPlatform && !GameManager.Instance.IsMultiplayerActive)
             {
-                int higherIndexSoFar = PlayerDataManager.Instance.Checkpoint;
+                int savedCheckpoint = PlayerDataManager.Instance.Checkpoint;
                 // Peaks record the odd checkpoint just above the start checkpoint of the same
                 // mountain.
                 int nextCheckpoint = currentMountainInPlay.Index * 2 + 1;
-                if (nextCheckpoint > higherIndexSoFar)
+                if (nextCheckpoint > savedCheckpoint)
                 {
                     PlayerDataManager.Instance.Checkpoint = nextCheckpoint;
                     currentMountainInPlay.FlagPole.Unfurl();
@@ -809,12 +809,12 @@ public class WorldManager : MonoBehaviour
             currentMountainInPlay = CurrentLandformInPlay as Mountain;
 
             // Assume no sign is raised yet next mountain is getting in
-            int higherIndexSoFar = PlayerDataManager.Instance.Checkpoint;
+            int savedCheckpoint = PlayerDataManager.Instance.Checkpoint;
             // Analytics fire only when this mountain's start checkpoint is still above the saved
             // one. That runs before the landing handler saves it, so each mountain reports once
             // per new progress.
             int nextCheckpoint = currentMountainInPlay.Index * 2;
-            if (nextCheckpoint > higherIndexSoFar)
+            if (nextCheckpoint > savedCheckpoint)
             {
                 GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "Mountain " + currentMountainInPlay.Index);
                 GameAnalytics.NewProgressionEvent(GAProgressionStatus.Start, "Mountain " + (currentMountainInPlay.Index + 1));
