@@ -227,19 +227,19 @@ public class BunniesManager : MonoBehaviour
     /// </summary>
     public List<BunnyId> GetListOfOwnedBunnies()
     {
-        List<BunnyId> bunnies = new List<BunnyId>(30);
+        List<BunnyId> ownedBunnies = new List<BunnyId>(30);
 
         Array bunnyArray = System.Enum.GetValues(typeof(BunnyId));
         for (int i = 0; i < bunnyArray.Length; i++)
         {
-            BunnyId result = (BunnyId)bunnyArray.GetValue(i);
-            if (PlayerDataManager.Instance.GetBunnyOwnership(result))
+            BunnyId bunnyId = (BunnyId)bunnyArray.GetValue(i);
+            if (PlayerDataManager.Instance.GetBunnyOwnership(bunnyId))
             {
-                bunnies.Add(result);
+                ownedBunnies.Add(bunnyId);
             }
         }
 
-        return bunnies;
+        return ownedBunnies;
     }
 
     public int GetNumOwnedBunnies()
@@ -249,8 +249,8 @@ public class BunniesManager : MonoBehaviour
         Array bunnyArray = System.Enum.GetValues(typeof(BunnyId));
         for (int i = 0; i < bunnyArray.Length; i++)
         {
-            BunnyId result = (BunnyId)bunnyArray.GetValue(i);
-            if (PlayerDataManager.Instance.GetBunnyOwnership(result))
+            BunnyId bunnyId = (BunnyId)bunnyArray.GetValue(i);
+            if (PlayerDataManager.Instance.GetBunnyOwnership(bunnyId))
             {
                 numOwnedBunnies++;
             }

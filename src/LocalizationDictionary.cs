@@ -40,7 +40,7 @@ public class LocalizationDictionary : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        FillXmlNamesToLocalizedStrings();
+        FillXmlIdsToLocalizableElementIds();
         FillLocalizedStrings();
     }
 
@@ -48,7 +48,7 @@ public class LocalizationDictionary : MonoBehaviour
     /// Maps each id attribute in languages.xml to its enum value. Add throws on a duplicate name,
     /// and every id used in the file must be listed here, or loading fails in FillLocalizedStrings.
     /// </summary>
-    private void FillXmlNamesToLocalizedStrings() // Ids from languages.xml
+    private void FillXmlIdsToLocalizableElementIds() // Ids from languages.xml
     {
         xmlIdsToLocalizeableElementIds.Add("AreYouSure", LocalizableElementId.AreYouSure);
         xmlIdsToLocalizeableElementIds.Add("Art", LocalizableElementId.Art);
