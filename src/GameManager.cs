@@ -192,8 +192,8 @@ public class GameManager : MonoBehaviour
         ThemeManager.Instance.OnNewBunnySelected();
 
         // Initial Setup
-        TerrainIllustrator.Instance.InitializeIllustration(); // generates sprite thumbnails
-        // The world must exist before any UI that shows it, and illustration thumbnails are built
+        TerrainIllustrator.Instance.InitializeIllustration();
+        // The world must exist before any UI that shows it, and the terrain colours are set
         // first.
         InitializeWorld();
 
@@ -513,7 +513,6 @@ public class GameManager : MonoBehaviour
             GooglePlayGamesManager.PostToLeaderboard(player.Score, "YOUR_LEADERBOARD_ID");
         }
 
-        // Decrement the rounds left in case a Non-Gachapon-bunny is currently active.
         if (!PlayerDataManager.GetBunnyOwnership(BunniesManager.Instance.SelectedBunnyId)) {
             // Trial rounds on a gachapon bunny that is not owned run down once per finished round.
             PlayerDataManager.GachaponBunnyRoundsLeft--;

@@ -319,7 +319,7 @@ public class InGameUIController : MonoBehaviour, IUIController
 
 
     /// <summary>
-    /// Tweens in a popup and pauses the game.
+    /// Tweens in a popup.
     /// </summary>
     private void ShowPopup(int popupIndex)
     {
@@ -346,7 +346,7 @@ public class InGameUIController : MonoBehaviour, IUIController
 
 
     /// <summary>
-    /// Tweens out the popup and unpauses the game.
+    /// Tweens out the popup.
     /// </summary>
     public void HidePopup()
     {

@@ -31,7 +31,7 @@ public class JumpButtonController : MonoBehaviour, IPointerDownHandler, IPointer
     // Use this for initialization
     void Start()
     {
-        // The player is read in Start, after GameManager sets it in its own Awake.
+        // The player is read in Start, after GameManager sets its Instance in Awake.
         player = GameManager.Instance.player;
     }
 }

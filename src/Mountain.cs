@@ -1130,7 +1130,7 @@ public class Mountain : Landform {
         float bunnyVelocityRatio = PlayerController.instance.BASE_JUMP_VELOCITY.y / PlayerController.instance.BASE_JUMP_VELOCITY.x;
         // Solves the launch along the fixed jump direction r = vy/vx: y = y0 + r·dx + ½·g·t², so
         // t² = 2·(dy − r·dx)/g. For example, with r = 2, dx = 4, dy = 0 and g = −20, t² = 2·(0 −
-        // 8)/−20 = 0.8, so t ≈ 0.894 and vx ≈ 4.47. If dy − r·dx has the same sign as g, the
+        // 8)/−20 = 0.8, so t ≈ 0.894 and vx ≈ 4.47. If dy − r·dx has the opposite sign to g, the
         // square root gets a negative argument and returns NaN.
         durationOfJump = 2 * (toPosition.y - bunnyVelocityRatio * (toPosition.x - fromPosition.x) - fromPosition.y);
         durationOfJump = durationOfJump / PlayerController.instance.GRAVITY.y;
