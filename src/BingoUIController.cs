@@ -98,12 +98,12 @@ public class BingoUIController : MonoBehaviour, IUIController
             stampRingAnimations[i] = tileRectTransforms[i].Find("StampRingAnimation").gameObject;
 
 
-                    // One random angle is shared by the ring and its animation, so the animated
-                    // ring and the resting ring line up when they swap.
-                    float rotation = UnityEngine.Random.Range(0f, 360f);
+            // One random angle is shared by the ring and its animation, so the animated
+            // ring and the resting ring line up when they swap.
+            float rotation = UnityEngine.Random.Range(0f, 360f);
 
-                    (stampRings[i].transform).rotation = Quaternion.Euler(0f, 0f, rotation);
-                    (stampRingAnimations[i].transform).rotation = Quaternion.Euler(0f, 0f, rotation);
+            stampRings[i].transform.rotation = Quaternion.Euler(0f, 0f, rotation);
+            stampRingAnimations[i].transform.rotation = Quaternion.Euler(0f, 0f, rotation);
 
         }
         // End caching rect transforms.

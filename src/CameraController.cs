@@ -137,7 +137,7 @@ public class CameraController : MonoBehaviour {
             if (value == CameraMotionState.PANNING) {
                 prePanOrthographicSize = Camera.orthographicSize;
                 postPanOrthrographicSize = CalculateOrthographicSizeAt(PanTarget);
-                prePanDistanceFromTarget = MathUtils.GetDistance((Vector2)PanTarget, (Vector2)Transform.position);
+                prePanDistanceFromTarget = MathUtils.GetDistance(PanTarget, Transform.position);
             }
         }
     }
@@ -493,7 +493,7 @@ public class CameraController : MonoBehaviour {
         // While panning between different sizes, the size follows the fraction of distance left. A
         // zero start distance with differing sizes would divide by zero.
         if (lerpPanValues && !Mathf.Approximately(prePanOrthographicSize, postPanOrthrographicSize)) {
-            camera.orthographicSize = Mathf.Lerp(postPanOrthrographicSize, prePanOrthographicSize, MathUtils.GetDistance((Vector2)Transform.position, (Vector2)PanTarget) / prePanDistanceFromTarget);
+            camera.orthographicSize = Mathf.Lerp(postPanOrthrographicSize, prePanOrthographicSize, MathUtils.GetDistance(Transform.position, PanTarget) / prePanDistanceFromTarget);
         } else {
             camera.orthographicSize = CalculateOrthographicSizeAt(transform.position);
         }

@@ -26,8 +26,8 @@ public abstract class Landform
     /// <summary>
     /// The small carrot rises this far above the platform centre.
     /// </summary>
-    protected const float SMALL_CARROT_OFFSET = 0.6745f + 0.0f;                  // The Y distance of the carrots from the anchor
-    protected const float BIG_CARROT_OFFSET = 0.806137f + 0.0f;                  // The Y distance of the big carrot from the anchor
+    protected const float SMALL_CARROT_OFFSET = 0.6745f;                         // The Y distance of the carrots from the anchor
+    protected const float BIG_CARROT_OFFSET = 0.806137f;                         // The Y distance of the big carrot from the anchor
     protected const float BUNNY_STARTING_PLATFORM_LENGTH = 30f;                  // the length of the stage on which the bunny starts
 
     // State.

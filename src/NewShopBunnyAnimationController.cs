@@ -143,10 +143,7 @@ public class NewShopBunnyAnimationController : MonoBehaviour
             }
         }
 
-        if (!System.IO.File.Exists(screenShotPath))
-        {
-        }
-        else
+        if (System.IO.File.Exists(screenShotPath))
         {
             NativeShare.Share(string.Empty, screenShotPath, string.Empty, string.Empty, "image/png", true, string.Empty);
             yield return new WaitForSeconds(0.1f);
